@@ -1,0 +1,7 @@
+namespace PelneVan.Core
+{
+	public class NotifyArgs
+	{
+		public static readonly NotifyArgs Empty = new NotifyArgs();
+	}
+}
