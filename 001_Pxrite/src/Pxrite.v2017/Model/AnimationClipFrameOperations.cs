@@ -31,7 +31,7 @@ public static class AnimationClipFrameOperations {
 	/// </summary>
 	/// <param name="frames">An enumerable sequence of <see cref="AnimationClipFrame"/> objects.</param>
 	/// <returns>The sorted array that contains unique <see cref="AnimationClipFrame"/> objects.</returns>
-	public static AnimationClipFrame[] SortByIndex(IEnumerable<AnimationClipFrame> frames) {
+	public static AnimationClipFrame[] SortByIndex(this IEnumerable<AnimationClipFrame> frames) {
 		if (frames == null) {
 			return null;
 		}

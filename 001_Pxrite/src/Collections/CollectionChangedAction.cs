@@ -1,0 +1,10 @@
+namespace PelneVan.Collections
+{
+	public enum CollectionChangedAction
+	{
+		Add,
+		Remove,
+		Replace,
+		Clear,
+	}
+}

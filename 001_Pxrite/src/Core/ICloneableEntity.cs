@@ -1,0 +1,7 @@
+namespace PelneVan.Core
+{
+	public interface ICloneableEntity<T>
+	{
+		T CreateCopy();
+	}
+}

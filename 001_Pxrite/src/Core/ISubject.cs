@@ -1,0 +1,6 @@
+namespace PelneVan.Core
+{
+	public interface ISubject<TArgs>
+	{
+	}
+}

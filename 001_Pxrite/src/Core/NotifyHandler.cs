@@ -1,0 +1,4 @@
+namespace PelneVan.Core
+{
+	public delegate void NotifyHandler<TArgs>(object sender, TArgs args);
+}

@@ -1,0 +1,41 @@
+using System;
+using PelneVan.Applications.Pxrite.Model;
+using PelneVan.Media;
+using PelneVan.Operations;
+using Xunit;
+
+namespace PelneVan.Applications.Pxrite.Tests
+{
+    public class ToolTests
+    {
+        [Fact]
+        public void PencilOperationDrawsAndUndoes()
+        {
+            var project = new Project();
+            var history = new UndoableOperationHistory();
+            history.Execute(project.NewDefaultScreen(DateTime.Now));
+            var sprite = project.FocusedScreen.FocusedSprite;
+            sprite.Location = new Vector2I(10, 10);
+            var bitmap = sprite.Image.Bitmap;
+            var toolbox = new Toolbox { Project = project };
+            toolbox.SelectedTool = toolbox.Toolset.Pencil;
+            var completed = 0;
+            toolbox.OperationCompleted.AttachWeakHandler((s, e) => completed++);
+
+            toolbox.SelectedTool.Down(new Vector2I(12, 12));
+            toolbox.SelectedTool.Move(new Vector2I(15, 12));
+            toolbox.SelectedTool.Up();
+            Assert.Equal(1, completed);
+            Assert.Equal(0, bitmap.GetPixel(new Vector2I(3, 2)));
+
+            Assert.True(history.Execute("pencil", toolbox.Operation));
+            var index = bitmap.GetPixel(new Vector2I(3, 2));
+            Assert.NotEqual(0, index);
+            Assert.Equal(index, bitmap.GetPixel(new Vector2I(5, 2)));
+            Assert.Equal(Rgba32Colors.Black, sprite.Image.Palette.GetColor((byte)index));
+
+            history.Undo();
+            Assert.Equal(0, bitmap.GetPixel(new Vector2I(3, 2)));
+        }
+    }
+}
