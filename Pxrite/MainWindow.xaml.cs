@@ -11,5 +11,15 @@ namespace PelneVan.Applications.Pxrite
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// メインウィンドウが所有するツールウィンドウを表示します。
+        /// </summary>
+        public static void ShowToolWindow(Window window)
+        {
+            window.Owner = Application.Current.MainWindow;
+            window.Show();
+            window.Activate();
+        }
     }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using PelneVan.Applications.Pxrite.Model;
-using PelneVan.Collections;
 using PelneVan.Core;
 using PelneVan.Media;
 using PelneVan.Media.Wpf;

@@ -2,6 +2,7 @@ using System;
 using PelneVan.Applications.Pxrite.Model;
 using PelneVan.Applications.Pxrite.ViewModel;
 using PelneVan.Operations;
+using Toolbox = PelneVan.Applications.Pxrite.Model.Toolbox;
 
 namespace PelneVan.Applications.Pxrite {
 	public class Workspace {

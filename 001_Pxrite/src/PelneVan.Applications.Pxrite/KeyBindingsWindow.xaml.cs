@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Input;
-using Microsoft.Windows.Controls;
-using Pxrite.Properties;
 using PelneVan.Applications.Pxrite.Model;
 using Microsoft.Win32;
 using System;

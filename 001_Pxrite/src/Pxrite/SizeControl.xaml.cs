@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
-using Xceed.Wpf.Toolkit.Primitives;
 using PelneVan.Applications.Pxrite.ViewModel;
 using PelneVan.Core;
 

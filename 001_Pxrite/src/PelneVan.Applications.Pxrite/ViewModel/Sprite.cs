@@ -145,7 +145,7 @@ namespace PelneVan.Applications.Pxrite.ViewModel
       return Workspace.Instance.TextureCache.GetTexture(this.source);
     }
     //------------------------------------------------------------
-    private Tuple<Bitmap, ColorPalette> GetDrawingBitmapAndPalette()
+    private Tuple<Bitmap, Model.ColorPalette> GetDrawingBitmapAndPalette()
     {
       #region 描画中でない場合
       if (!Workspace.Instance.Toolbox.IsDrawing)
@@ -153,7 +153,7 @@ namespace PelneVan.Applications.Pxrite.ViewModel
       #endregion
  
       #region 描画ツールでない場合
-      if ((Workspace.Instance.Toolbox.SelectedTool.ToolTargets & (ToolTarget.DrawingBitmap | ToolTarget.DrawingPalette)) <= 0)
+      if ((Workspace.Instance.Toolbox.SelectedTool.ToolTargets & (ToolTargets.Bitmap | ToolTargets.Palette)) <= 0)
         return null;
       #endregion
  

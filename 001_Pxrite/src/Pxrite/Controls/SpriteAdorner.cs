@@ -37,8 +37,8 @@ namespace PelneVan.Applications.Pxrite
 {
     public class SpriteAdorner : Adorner
     {
-        private readonly Sprite sprite;
-        private readonly Screen screen;
+        private readonly Model.Sprite sprite;
+        private readonly ViewModel.Screen screen;
 
         private readonly Observer observer;
         private readonly Stopwatch stopwatch;
@@ -54,8 +54,8 @@ namespace PelneVan.Applications.Pxrite
 
         public SpriteAdorner(
             UIElement adornedElement,
-            Sprite sprite,
-            Screen screen)
+            Model.Sprite sprite,
+            ViewModel.Screen screen)
             : base(adornedElement)
         {
             if (sprite == null) throw new ArgumentNullException("sprite");
@@ -281,7 +281,7 @@ namespace PelneVan.Applications.Pxrite
             ref Vector2I p,
             ref Rect2I spriteBounds)
         {
-            if ((Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Pixels) <= 0 &&
+            if ((Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Bitmap) <= 0 &&
                 (Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Region) <= 0)
             {
                 return;
@@ -344,7 +344,7 @@ namespace PelneVan.Applications.Pxrite
         {
             if (!Workspace.Instance.Toolbox.HasFloating) return;
 
-            if ((Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Pixels) <= 0 &&
+            if ((Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Bitmap) <= 0 &&
                 (Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Region) <= 0)
             {
                 return;
@@ -384,7 +384,7 @@ namespace PelneVan.Applications.Pxrite
             ref Vector2I p,
             ref Rect2I spriteBounds)
         {
-            if ((Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Pixels) <= 0 &&
+            if ((Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Bitmap) <= 0 &&
                 (Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Region) <= 0)
             {
                 return;
@@ -530,7 +530,7 @@ namespace PelneVan.Applications.Pxrite
             ref Vector2I p,
             ref Rect2I spriteBounds)
         {
-            if ((Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Pixels) <= 0 &&
+            if ((Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Bitmap) <= 0 &&
                 (Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Region) <= 0)
             {
                 return;
@@ -586,7 +586,7 @@ namespace PelneVan.Applications.Pxrite
 
             #region Setup regionGeometryBrush
 
-            var isInverted = (Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Pixels) > 0 &&
+            var isInverted = (Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Bitmap) > 0 &&
                               (Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Region) == 0;
 
             var used = this.region;

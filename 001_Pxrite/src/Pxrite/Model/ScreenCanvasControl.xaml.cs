@@ -200,7 +200,7 @@ namespace PelneVan.Applications.Pxrite
             // Ctrl キー状態によるカラー変更
             Action updateToolboxColorState = () =>
             {
-                if (!colorChanged && Workspace.Instance.Toolbox.IsCtrlDown && !Workspace.Instance.Toolbox.IsDrawing && (Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTarget.Foreground) > 0)
+                if (!colorChanged && Workspace.Instance.Toolbox.IsCtrlDown && !Workspace.Instance.Toolbox.IsDrawing && (Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Palette) > 0)
                 {
                     var project = Workspace.Instance.CurrentProject;
                     var screen = project != null ? project.FocusedScreen : null;
@@ -648,7 +648,7 @@ namespace PelneVan.Applications.Pxrite
         /// </summary>
         private void UpdateSpriteContextMenu()
         {
-            this.screenScrollViewer.ContextMenu = !Workspace.Instance.Toolbox.IsDrawing && !Workspace.Instance.Toolbox.IsCanceled && ((Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTarget.Sprite) > 0 || (Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTarget.Ground) > 0) ? this.spriteContextMenu : null;
+            this.screenScrollViewer.ContextMenu = !Workspace.Instance.Toolbox.IsDrawing && !Workspace.Instance.Toolbox.IsCanceled && ((Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Sprite) > 0 || (Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Sprite) > 0) ? this.spriteContextMenu : null;
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)

@@ -152,8 +152,8 @@ namespace PelneVan.Applications.Pxrite.ViewModel
                 {
                     this.OnPropertyChanged(new PropertyChangedEventArgs("SelectedScreen"));
                     this.OnPropertyChanged(new PropertyChangedEventArgs("SelectedScreenTitle"));
-                })
-                    .Attach(Workspace.Instance.CurrentProject.Screens.CollectionChanged, (a, b) => this.UpdateScreens());
+                });
+                this.projectObserver.Attach(Workspace.Instance.CurrentProject.Screens.CollectionChanged, (a, b) => this.UpdateScreens());
             }
 
             this.UpdateScreens();

@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using PelneVan.Applications.Pxrite.Model;
-using PelneVan.Collections;
 using PelneVan.Core;
 using PelneVan.Operations;
 

@@ -26,7 +26,7 @@ namespace PelneVan.Applications.Pxrite
                 return false;
             }
 
-            var target = this.DataContext as ColorPaletteProps;
+            var target = this.DataContext as ViewModel.ColorPaletteProps;
             if (target == null)
             {
                 return false;
