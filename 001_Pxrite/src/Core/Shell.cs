@@ -14,7 +14,7 @@ namespace PelneVan.Core
 			{
 				try
 				{
-					process = System.Diagnostics.Process.Start(path);
+					process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(path) { UseShellExecute = true });
 				}
 				catch (System.ComponentModel.Win32Exception)
 				{

@@ -60,7 +60,7 @@ namespace PelneVan.Applications.Pxrite.ViewModel
         var count = PageCount;
         if (count <= 0)
           return;
-        var x = MathHelper.Clamp(value, 0, count);
+        var x = MathHelper.Clamp(value, 0, count - 1);
         if (x == this.pageIndex)
           return;
         if (this.uiLock.IsUp)

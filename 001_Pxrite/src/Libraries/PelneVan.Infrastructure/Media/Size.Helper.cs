@@ -40,8 +40,8 @@ namespace PelneVan.Media
             }
             else
             {
-                // そうでなければ短辺のサイズを基に判定
-                toFit = (Math.Min(containerSize.X, containerSize.Y) == containerSize.X);
+                // そうでなければ画像とコンテナの縦横比を基に判定
+                toFit = ((long)imageSize.X * containerSize.Y >= (long)imageSize.Y * containerSize.X);
             }
             // 画像の縦横比を計算
             var aspect = (double)imageSize.X / (double)imageSize.Y;
