@@ -38,9 +38,8 @@ namespace PelneVan.Applications.Pxrite.Tests
         [Fact]
         public void SavedProjectLoadsBack()
         {
-            var project = new Project();
             var history = new UndoableOperationHistory();
-            history.Execute(project.NewDefaultScreen(DateTime.Now));
+            var project = Fixtures.NewProject(history);
             var screen = project.FocusedScreen;
             var image = project.Images[0];
             image.Palette.SetColor(5, Rgba32Color.FromRgb(10, 20, 30));

@@ -1,5 +1,6 @@
 using System;
 using PelneVan.Applications.Pxrite.Model;
+using PelneVan.Core;
 using PelneVan.Media;
 using PelneVan.Operations;
 using Xunit;
@@ -11,16 +12,16 @@ namespace PelneVan.Applications.Pxrite.Tests
         [Fact]
         public void PencilOperationDrawsAndUndoes()
         {
-            var project = new Project();
             var history = new UndoableOperationHistory();
-            history.Execute(project.NewDefaultScreen(DateTime.Now));
+            var project = Fixtures.NewProject(history);
             var sprite = project.FocusedScreen.FocusedSprite;
             sprite.Location = new Vector2I(10, 10);
             var bitmap = sprite.Image.Bitmap;
             var toolbox = new Toolbox { Project = project };
             toolbox.SelectedTool = toolbox.Toolset.Pencil;
             var completed = 0;
-            toolbox.OperationCompleted.AttachWeakHandler((s, e) => completed++);
+            var observer = new Observer();
+            observer.Attach(toolbox.OperationCompleted, (s, e) => completed++);
 
             toolbox.SelectedTool.Down(new Vector2I(12, 12));
             toolbox.SelectedTool.Move(new Vector2I(15, 12));
