@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
@@ -29,6 +31,7 @@ namespace PelneVan.Applications.Pxrite
         private readonly KeyBindings defaultKeyBindings = new KeyBindings();
         private readonly KeyBindings keyBindings = new KeyBindings();
         private readonly Model.ImageExportProps exportProps = new Model.ImageExportProps();
+        private readonly Dictionary<ViewModel.Screen, ScreenCanvasControl> canvases = new Dictionary<ViewModel.Screen, ScreenCanvasControl>();
         private ViewModel.UndoableOperationHistoryViewModel history;
         private Window colorPickerWindow;
         private Window historyWindow;
@@ -77,7 +80,18 @@ namespace PelneVan.Applications.Pxrite
                     this.projectObserver.Attach(project.FocusedPaletteChanged, (a, b) => this.paletteColorPicker.Palette = project.FocusedPalette);
                 }
                 this.paletteColorPicker.Palette = project != null ? project.FocusedPalette : null;
+                this.canvases.Clear();
+                this.ShowCanvas();
             });
+
+            // 画面は 1 つずつのキャンバスに描き、焦点スクリーンのキャンバスを表示する
+            workspace.ScreenList.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "SelectedScreen")
+                {
+                    this.ShowCanvas();
+                }
+            };
 
             workspace.History.HistoryChanged += (sender, e) =>
             {
@@ -330,17 +344,38 @@ namespace PelneVan.Applications.Pxrite
             }));
             this.Bind(Commands.CreateClipFromSprites, execute => this.CreateClip(execute, p =>
                 p.FocusedScreen == null ? null : AnimationClipOperations.CreateClip(p, p.FocusedScreen.SelectedOrFocusedSprites)));
-            this.Bind(Commands.PasteBmp, UITexts.PasteImage, p =>
+            this.Bind(Commands.PasteBmp, execute =>
             {
-                var image = Clipboard.ContainsImage() ? BitmapHelper.Convert(Clipboard.GetImage()) : null;
-                return image == null ? null : p.ImportImages(DateTime.Now, new[] { image });
+                if (execute)
+                {
+                    try
+                    {
+                        var source = Clipboard.GetImage();
+                        var image = source == null ? null : BitmapHelper.Convert(source);
+                        if (image != null)
+                        {
+                            Workspace.Instance.History.Execute(UITexts.PasteImage, Workspace.Instance.CurrentProject.ImportImages(DateTime.Now, new[] { image }));
+                        }
+                    }
+                    catch (COMException)
+                    {
+                    }
+                }
+                return Workspace.Instance.CurrentProject != null && Clipboard.ContainsImage();
             });
             this.Bind(Commands.CopySpriteBmp, execute =>
             {
                 var sprite = this.FocusedSprite;
-                if (execute)
+                var bitmap = execute && sprite != null ? BitmapHelper.ToBmp(sprite) : null;
+                if (bitmap != null)
                 {
-                    Clipboard.SetImage(BitmapHelper.ToBmp(sprite));
+                    try
+                    {
+                        Clipboard.SetImage(bitmap);
+                    }
+                    catch (COMException)
+                    {
+                    }
                 }
                 return sprite != null;
             });
@@ -480,6 +515,31 @@ namespace PelneVan.Applications.Pxrite
         #endregion
 
         #region ウィンドウ
+
+        /// <summary>焦点スクリーンのキャンバスを表示します。キャンバスはスクリーンごとに作って表示位置を保ちます。</summary>
+        private void ShowCanvas()
+        {
+            var current = this.canvasHost.Content as ScreenCanvasControl;
+            if (current != null)
+            {
+                current.SaveScrollPosition();
+            }
+
+            var project = Workspace.Instance.CurrentProject;
+            foreach (var removed in this.canvases.Keys.Where(x => project == null || !project.Screens.Contains(x.Source)).ToArray())
+            {
+                this.canvases.Remove(removed);
+            }
+
+            var screen = Workspace.Instance.ScreenList.SelectedScreen;
+            ScreenCanvasControl canvas = null;
+            if (screen != null && !this.canvases.TryGetValue(screen, out canvas))
+            {
+                canvas = new ScreenCanvasControl { DataContext = screen };
+                this.canvases.Add(screen, canvas);
+            }
+            this.canvasHost.Content = canvas;
+        }
 
         private void ShowScreenWindow(bool isEditMode)
         {

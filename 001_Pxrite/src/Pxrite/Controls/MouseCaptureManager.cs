@@ -13,6 +13,7 @@ namespace PelneVan.Applications.Pxrite
         public MouseCaptureManager(UIElement element)
         {
             this.element = element;
+            this.element.LostMouseCapture += (sender, e) => this.count = 0;
         }
 
         public void Capture()

@@ -18,7 +18,12 @@ namespace PelneVan.Applications.Pxrite
 			InitializeComponent();
 			this.playerPanel.DataContext = this.player;
 			this.DataContextChanged += (sender, e) => this.player.Clip = this.DataContext as ViewModel.AnimationClip;
-			this.Closed += (sender, e) => this.player.Clip = null;
+			this.Closed += (sender, e) => {
+				this.player.Clip = null;
+				if (this.player.StatusText == "4") {//再生中ならタイマーを止める
+					this.player.TogglePlay();
+				}
+			};
 
 			//フレームを画面へドラッグするとコピー（Shift で移動）、一覧内へドラッグすると並べ替え
 			ItemsControlDragDrop.DragItem(

@@ -21,6 +21,16 @@ namespace PelneVan.Applications.Pxrite
 
 		#region コントロールイベント
 
+		/// <summary>選択されたスクリーンに焦点を移す（一覧を作り直すときに選択が外れても焦点は残す）</summary>
+		private void screenListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			ViewModel.Screen screen = ((ListBox)sender).SelectedItem as ViewModel.Screen;
+			ScreenList list = this.DataContext as ScreenList;
+			if (screen != null && list != null) {
+				list.SelectedScreen = screen;
+			}
+		}
+
 		/// <summary>ダブルクリックされたとき</summary>
 		private void screenListBox_MouseDoubleClick(object sender, MouseButtonEventArgs e)
 		{
