@@ -53,6 +53,23 @@ namespace PelneVan.Applications.Pxrite.Tests
         }
 
         [Fact]
+        public void RemoveUnusedColorsKeepsAnImageThatSwitchedPalette()
+        {
+            var palette = this.screen.FocusedSprite.Image.Palette;
+            palette.SetColor(7, Rgba32Colors.Green);
+            Assert.True(this.history.Execute("new", this.project.NewImage(DateTime.Now, new ImageProps { Size = new Vector2I(8, 8) })));
+            var image = this.project.FocusedImage;
+            image.Bitmap.Draw(new Rect2I(0, 0, 2, 2), 7);
+            Assert.Contains((byte)7, this.project.FindUnusedColorIndices(palette));
+
+            var update = new ImageProps { Image = image };
+            update.Palette = palette;
+            Assert.True(this.history.Execute("palette", this.project.UpdateImage(DateTime.Now, image, update)));
+            Assert.True(this.history.Execute("colors", ColorPaletteOperations.RemoveUnusedColors(this.project, palette, DateTime.Now)));
+            Assert.Equal(Rgba32Colors.Green, palette.GetColor((byte)image.Bitmap.GetPixel(Vector2I.Zero)));
+        }
+
+        [Fact]
         public void ClipSizeDurationAndOrder()
         {
             var sprite = this.screen.FocusedSprite;

@@ -32,7 +32,7 @@ namespace PelneVan.Applications.Pxrite
         private readonly KeyBindings keyBindings = new KeyBindings();
         private readonly Model.ImageExportProps exportProps = new Model.ImageExportProps();
         private readonly Dictionary<ViewModel.Screen, ScreenCanvasControl> canvases = new Dictionary<ViewModel.Screen, ScreenCanvasControl>();
-        private ViewModel.UndoableOperationHistoryViewModel history;
+        private readonly ViewModel.UndoableOperationHistoryViewModel history = new ViewModel.UndoableOperationHistoryViewModel();
         private Window colorPickerWindow;
         private Window historyWindow;
         private string projectPath;
@@ -93,13 +93,9 @@ namespace PelneVan.Applications.Pxrite
                 }
             };
 
-            workspace.History.HistoryChanged += (sender, e) =>
-            {
-                if (this.history != null)
-                {
-                    this.history.Update();
-                }
-            };
+            // 履歴ウィンドウの画面モデルは空の履歴から最後のページを追う
+            this.history.Update();
+            workspace.History.HistoryChanged += (sender, e) => this.history.Update();
 
             this.NewProject();
         }
@@ -177,6 +173,7 @@ namespace PelneVan.Applications.Pxrite
 
             this.SetProject(document.Project, path);
             document.Project.FocusedScreen = document.Project.Screens.FirstOrDefault();
+            Workspace.Instance.History.ResetUnsavedOperationCount();
         }
 
         private bool SaveProject(string path)
@@ -192,9 +189,17 @@ namespace PelneVan.Applications.Pxrite
             }
 
             var document = new XmlProjectDocument { Project = Workspace.Instance.CurrentProject };
-            FileHelper.DeleteBackups(path, 2);
-            if (!FileHelper.SaveText(path, writer => document.Save(writer)))
+            try
             {
+                FileHelper.DeleteBackups(path, 2);
+                if (!FileHelper.SaveText(path, writer => document.Save(writer)))
+                {
+                    return false;
+                }
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(this, exception.Message, AppInfo.Caption, MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;
             }
 
@@ -598,12 +603,10 @@ namespace PelneVan.Applications.Pxrite
         {
             if (this.historyWindow == null)
             {
-                this.history = new ViewModel.UndoableOperationHistoryViewModel();
-                this.history.Update();
                 this.historyWindow = new HistoryWindow { DataContext = this.history };
                 Workspace.Instance.UserData.HistoryWindowSettings.Restore(this.historyWindow);
                 this.historyWindow.Closing += (a, b) => Workspace.Instance.UserData.HistoryWindowSettings.Save(this.historyWindow);
-                this.historyWindow.Closed += (a, b) => { this.historyWindow = null; this.history = null; };
+                this.historyWindow.Closed += (a, b) => this.historyWindow = null;
             }
             ShowToolWindow(this.historyWindow);
         }
@@ -617,7 +620,8 @@ namespace PelneVan.Applications.Pxrite
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
-            if (e.Handled || Keyboard.FocusedElement is TextBoxBase || (Keyboard.Modifiers & (ModifierKeys.Control | ModifierKeys.Alt)) != 0)
+            if (e.Handled || Keyboard.FocusedElement is TextBoxBase || (Keyboard.Modifiers & (ModifierKeys.Control | ModifierKeys.Alt)) != 0 ||
+                Workspace.Instance.Toolbox.IsDrawing)
             {
                 return;
             }

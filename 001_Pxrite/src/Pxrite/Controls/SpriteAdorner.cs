@@ -596,6 +596,7 @@ namespace PelneVan.Applications.Pxrite
                 used = this.region.Copy();
                 used.Invert();
             }
+            if (!used.HasSelection) return;
 
             var visual = new DrawingVisual();
             using (var dc = visual.RenderOpen())

@@ -18,6 +18,7 @@ namespace PelneVan.Applications.Pxrite.Model
 		private readonly Subject<NotifyArgs> focusedScreenChanged;
 
 		private readonly NotifyHandler<PaintNotifyArgs> bitmapPaint;
+		private readonly NotifyHandler<NotifyArgs> imagePaletteChanged;
 		private readonly NotifyHandler<NotifyArgs> paletteColorChanged;
 		private readonly NotifyHandler<NotifyArgs> focusedSpriteChanged;
 
@@ -57,10 +58,16 @@ namespace PelneVan.Applications.Pxrite.Model
 			images.CollectionChanged.AttachWeakHandler(imageCollectionChanged = (sender, args) =>
 			{
 				if (args.OldItem != null)
+				{
 					args.OldItem.Bitmap.Paint.Detach(bitmapPaint);
+					args.OldItem.PaletteChanged.Detach(imagePaletteChanged);
+				}
 
 				if (args.NewItem != null)
+				{
 					args.NewItem.Bitmap.Paint.AttachWeakHandler(bitmapPaint);
+					args.NewItem.PaletteChanged.AttachWeakHandler(imagePaletteChanged);
+				}
 
 				paletteUnusedColorIndicesCache.Clear();
 				paletteFirstEmptyColorIndexCache.Clear();
@@ -87,6 +94,8 @@ namespace PelneVan.Applications.Pxrite.Model
 				paletteUnusedColorIndicesCache.Clear();
 				paletteFirstEmptyColorIndexCache.Clear();
 			};
+
+			imagePaletteChanged = (a, b) => bitmapPaint(a, null);
 
 			paletteColorChanged = (sender, args) =>
 			{

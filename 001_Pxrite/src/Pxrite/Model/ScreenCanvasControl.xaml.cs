@@ -648,7 +648,7 @@ namespace PelneVan.Applications.Pxrite
         /// </summary>
         private void UpdateSpriteContextMenu()
         {
-            this.screenScrollViewer.ContextMenu = !Workspace.Instance.Toolbox.IsDrawing && !Workspace.Instance.Toolbox.IsCanceled && ((Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Sprite) > 0 || (Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Sprite) > 0) ? this.spriteContextMenu : null;
+            this.screenScrollViewer.ContextMenu = !Workspace.Instance.Toolbox.IsDrawing && !Workspace.Instance.Toolbox.IsCanceled && (Workspace.Instance.Toolbox.SelectedTool.ToolTargets & ToolTargets.Sprite) > 0 ? this.spriteContextMenu : null;
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)

@@ -163,8 +163,6 @@ namespace PelneVan.Applications.Pxrite.ViewModel
         private void UpdateScreens()
         {
             this.screens.Clear();
-            this.OnPropertyChanged(new PropertyChangedEventArgs("SelectedScreen"));
-            this.OnPropertyChanged(new PropertyChangedEventArgs("SelectedScreenTitle"));
 
             if (Workspace.Instance.CurrentProject == null)
                 return;
@@ -174,6 +172,10 @@ namespace PelneVan.Applications.Pxrite.ViewModel
                 () => Workspace.Instance.CurrentProject.Screens.Where(x => x.Info.Title == null ||
                     x.Info.Title.IndexOf(this.filter, StringComparison.OrdinalIgnoreCase) >= 0);
             screens.Reset(source(), x => this.vms.Get(x));
+
+            // Announce the focused screen once the list is refilled.
+            this.OnPropertyChanged(new PropertyChangedEventArgs("SelectedScreen"));
+            this.OnPropertyChanged(new PropertyChangedEventArgs("SelectedScreenTitle"));
         }
 
         // Updates sprites in all screens.

@@ -170,7 +170,7 @@ namespace PelneVan.Applications.Pxrite.ViewModel
                 return;
             }
 
-            var target = element.Palette ?? element.Image.Palette;
+            var target = this.palette;
             if (target == null)
             {
                 return;
