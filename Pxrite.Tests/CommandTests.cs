@@ -100,10 +100,21 @@ namespace PelneVan.Applications.Pxrite.Tests
             Assert.Equal(10, this.image.Bitmap.GetPixel(Vector2I.Zero));
             Assert.Equal(Rgba32Colors.Red, palette.GetColor(9));
 
+            var region = new Region(this.image.Size);
+            region.Add(new Rect2I(4, 4, 8, 8));
+            this.image.Region = region;
             this.project.FocusedImage = this.image;
             Assert.True(this.history.Execute("duplicate", this.project.DuplicateSelectedImages(DateTime.Now)));
             Assert.Equal(2, this.project.Images.Count);
-            Assert.Equal(this.image.Bitmap.CopyPixels(), this.project.Images[1].Bitmap.CopyPixels());
+            var copy = this.project.Images[1];
+            Assert.Equal(this.image.Bitmap.CopyPixels(), copy.Bitmap.CopyPixels());
+            Assert.True(copy.Region.Contains(new Vector2I(5, 5)));
+
+            // the copy's selection is its own
+            Assert.True(this.history.Execute("invert", ProjectOperations.InvertRegion(DateTime.Now, copy)));
+            Assert.False(copy.Region.Contains(new Vector2I(5, 5)));
+            Assert.True(region.Contains(new Vector2I(5, 5)));
+            Assert.False(region.Contains(Vector2I.Zero));
         }
 
         [Fact]
@@ -181,6 +192,35 @@ namespace PelneVan.Applications.Pxrite.Tests
             var single = AnimationClipOperations.CreateClip(this.project, new Rect2I(this.sprite.Location, this.sprite.Size));
             Assert.Equal(this.sprite.Size, single.Size);
             Assert.Equal(this.sprite.Location, Assert.Single(single.Frames).Location);
+        }
+
+        [Fact]
+        public void PasteSpritesIntoAnotherScreenUntilTheirImageIsDeleted()
+        {
+            var second = this.AddSprite(this.image, new Vector2I(40, 8));
+            this.screen.SelectedSprites.Add(second);
+            var copied = this.screen.SelectedOrFocusedSprites.ToArray();
+            var props = new ScreenProps();
+            props.GetFrom(this.screen);
+            this.history.Execute("screen", this.project.NewScreen(DateTime.Now, props));
+            var other = this.project.FocusedScreen;
+            Assert.NotSame(this.screen, other);
+
+            this.project.NewSpriteLocation = new Vector2I(100, 50);
+            Assert.True(this.history.Execute("paste", this.project.PasteSprites(DateTime.Now, copied)));
+            Assert.Equal(2, other.Sprites.Count);
+            Assert.Equal(new[] { new Vector2I(100, 50), new Vector2I(140, 58) }, other.Sprites.Select(x => x.Location).OrderBy(x => x.X));
+            Assert.All(other.Sprites, x => Assert.Same(this.image, x.Image));
+            Assert.Equal(2, this.screen.Sprites.Count);
+            this.history.Undo();
+            Assert.Empty(other.Sprites);
+
+            this.project.FocusedScreen = this.screen;
+            this.history.Execute("sprites", this.project.DeleteSelectedSprites(DateTime.Now));
+            this.history.Execute("image", this.project.DeleteImage(DateTime.Now, this.image));
+            Assert.Empty(this.project.Images);
+            this.project.FocusedScreen = other;
+            Assert.Null(this.project.PasteSprites(DateTime.Now, copied));
         }
 
         [Fact]

@@ -99,6 +99,28 @@ namespace PelneVan.Applications.Pxrite.Tests
         }
 
         [Fact]
+        public void AddFrameAndDeleteClips()
+        {
+            var sprite = this.screen.FocusedSprite;
+            var clip = AnimationClipOperations.CreateClip(this.project, new Rect2I(sprite.Location, sprite.Size));
+            this.history.Execute("clip", this.project.InsertClip(DateTime.Now, clip));
+            var first = Assert.Single(clip.Frames);
+
+            Assert.True(this.history.Execute("add", AnimationClipOperations.AddFrame(clip, DateTime.Now)));
+            Assert.Equal(2, clip.Frames.Count);
+            Assert.Equal(first.Location + new Vector2I(clip.Size.X, 0), clip.Frames[1].Location);
+            Assert.Equal(first.Duration, clip.Frames[1].Duration);
+
+            Assert.True(this.history.Execute("delete", this.project.DeleteClips(DateTime.Now, new[] { clip })));
+            Assert.Empty(this.screen.Clips);
+            Assert.Null(this.project.DeleteClips(DateTime.Now, new AnimationClip[0]));
+            this.history.Undo();
+            Assert.Same(clip, Assert.Single(this.screen.Clips));
+            this.history.Undo();
+            Assert.Same(first, Assert.Single(clip.Frames));
+        }
+
+        [Fact]
         public void FramesCopyOrMoveToTheScreen()
         {
             var sprite = this.screen.FocusedSprite;

@@ -33,6 +33,7 @@ namespace PelneVan.Applications.Pxrite
         private readonly Model.ImageExportProps exportProps = new Model.ImageExportProps();
         private readonly Dictionary<ViewModel.Screen, ScreenCanvasControl> canvases = new Dictionary<ViewModel.Screen, ScreenCanvasControl>();
         private readonly ViewModel.UndoableOperationHistoryViewModel history = new ViewModel.UndoableOperationHistoryViewModel();
+        private Sprite[] copiedSprites;
         private Window colorPickerWindow;
         private Window historyWindow;
         private string projectPath;
@@ -359,6 +360,7 @@ namespace PelneVan.Applications.Pxrite
                         var image = source == null ? null : BitmapHelper.Convert(source);
                         if (image != null)
                         {
+                            SetNewSpriteLocation(Workspace.Instance.CurrentProject, false);
                             Workspace.Instance.History.Execute(UITexts.PasteImage, Workspace.Instance.CurrentProject.ImportImages(DateTime.Now, new[] { image }));
                         }
                     }
@@ -384,6 +386,23 @@ namespace PelneVan.Applications.Pxrite
                 }
                 return sprite != null;
             });
+
+            this.Bind(ApplicationCommands.Copy, execute =>
+            {
+                if (execute)
+                {
+                    this.copiedSprites = this.FocusedScreen.SelectedOrFocusedSprites.ToArray();
+                }
+                return this.FocusedScreen != null && this.FocusedScreen.SelectedOrFocusedSprites.Any();
+            });
+            this.CommandBindings.Add(new CommandBinding(ApplicationCommands.Paste,
+                (sender, e) =>
+                {
+                    var project = Workspace.Instance.CurrentProject;
+                    SetNewSpriteLocation(project, "ContextMenu".Equals(e.Parameter));
+                    Workspace.Instance.History.Execute(UITexts.PasteSprites, project.PasteSprites(DateTime.Now, this.copiedSprites));
+                },
+                (sender, e) => e.CanExecute = Workspace.Instance.CurrentProject.PasteSprites(DateTime.Now, this.copiedSprites) != null));
 
             this.Bind(Commands.ShowNewScreenProps, execute =>
             {
@@ -580,11 +599,17 @@ namespace PelneVan.Applications.Pxrite
                     props.Source.GetFrom(project.FocusedImage);
                 }
                 props.Title = "Image " + project.LastImageNumber;
-                project.NewSpriteLocation = atCursor && Workspace.Instance.ContextMenuOpenedLocation != null
-                    ? Workspace.Instance.ContextMenuOpenedLocation.Value
-                    : Workspace.Instance.CanvasCenter;
+                SetNewSpriteLocation(project, atCursor);
             }
             new ImageWindow { DataContext = props, Owner = this }.ShowDialog();
+        }
+
+        /// <summary>新しいスプライトを置く位置を、コンテキストメニューから始めたときはメニューを開いた位置に、それ以外はキャンバスの中心にします。</summary>
+        private static void SetNewSpriteLocation(Project project, bool atCursor)
+        {
+            project.NewSpriteLocation = atCursor && Workspace.Instance.ContextMenuOpenedLocation != null
+                ? Workspace.Instance.ContextMenuOpenedLocation.Value
+                : Workspace.Instance.CanvasCenter;
         }
 
         private void colorPickerMenuItem_Click(object sender, RoutedEventArgs e)

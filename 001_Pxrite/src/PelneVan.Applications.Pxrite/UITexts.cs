@@ -5,6 +5,7 @@ namespace PelneVan.Applications.Pxrite
     /// </summary>
     public static class UITexts
     {
+        public const string AddFrame = "Add Frame";
         public const string AddRegion = "Add Region";
         public const string AnimationClipList = "Clips";
         public const string Apply = "Apply";
@@ -16,6 +17,7 @@ namespace PelneVan.Applications.Pxrite
         public const string CreateScreen = "Create Screen";
         public const string CreateSprite = "Create Sprite";
         public const string CropRegion = "Crop Region";
+        public const string DeleteClip = "Delete Clip";
         public const string DeleteImage = "Delete Image";
         public const string DeletePalette = "Delete Palette";
         public const string DeleteScreen = "Delete Screen";
@@ -43,6 +45,7 @@ namespace PelneVan.Applications.Pxrite
         public const string None = "(none)";
         public const string PaletteList = "Palettes";
         public const string PasteImage = "Paste Image";
+        public const string PasteSprites = "Paste Sprites";
         public const string Pencil = "Pencil";
         public const string PixelMove = "Pixel Move";
         public const string Rectangle = "Rectangle";
@@ -75,6 +78,7 @@ namespace PelneVan.Applications.Pxrite
     {
         public const string CanNotImport = "These files can not be imported:";
         public const string CanNotNewColor = "no free color";
+        public const string TooLargeToExport = "The picture is too large to export.";
     }
 
     /// <summary>

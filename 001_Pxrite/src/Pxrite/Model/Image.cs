@@ -34,7 +34,7 @@ namespace PelneVan.Applications.Pxrite.Model {
             this.bitmap.SizeChanged.AttachWeakHandler(this.bitmapSizeChanged);
             this.bitmap.Fill(source.bitmap);
             this.palette = source.palette;
-            this.region = source.region;
+            this.region = source.region != null ? source.region.Copy() : null;
         }
 
         private Image() {

@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using PelneVan.Applications.Pxrite.ViewModel;
@@ -21,6 +24,26 @@ namespace PelneVan.Applications.Pxrite
 			if (clip != null && list != null) {
 				list.ShowClipWindow(clip.Source);
 			}
+		}
+
+		private void clipListBox_KeyDown(object sender, KeyEventArgs e)
+		{
+			if (e.Key == Key.Delete) {
+				this.DeleteSelectedClips();
+				e.Handled = true;
+			}
+		}
+
+		private void deleteClipMenuItem_Click(object sender, RoutedEventArgs e)
+		{
+			this.DeleteSelectedClips();
+		}
+
+		/// <summary>選択されたクリップを削除します。</summary>
+		private void DeleteSelectedClips()
+		{
+			Model.AnimationClip[] clips = this.clipListBox.SelectedItems.Cast<ViewModel.AnimationClip>().Select(x => x.Source).ToArray();
+			Workspace.Instance.History.Execute(UITexts.DeleteClip, Model.ProjectOperations.DeleteClips(Workspace.Instance.CurrentProject, DateTime.Now, clips));
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -70,6 +71,14 @@ namespace PelneVan.Applications.Pxrite
 			ViewModel.AnimationClip clip = (ViewModel.AnimationClip)this.DataContext;
 			ViewModel.AnimationClipFrame target = ItemsControlDragDrop.GetDataFromPoint(this.framesListBox, e.GetPosition(this.framesListBox)) as ViewModel.AnimationClipFrame;
 			e.Handled = clip.MoveSelectedFrames(target != null ? target.Source.Index : clip.Frames.Count - 1);
+		}
+
+		private void addFrameButton_Click(object sender, RoutedEventArgs e)
+		{
+			ViewModel.AnimationClip clip = this.DataContext as ViewModel.AnimationClip;
+			if (clip != null) {
+				Workspace.Instance.History.Execute(UITexts.AddFrame, Model.AnimationClipOperations.AddFrame(clip.Source, DateTime.Now));
+			}
 		}
 
 		private void rewindButton_Click(object sender, RoutedEventArgs e)

@@ -48,7 +48,7 @@ namespace PelneVan.Applications.Pxrite
 		private static void Write(BitmapSource source, Model.ImageExportProps props, string title)
 		{
 			if (source == null) {
-				return;
+				throw new InvalidOperationException(MessageTexts.TooLargeToExport);
 			}
 
 			System.Windows.Media.PixelFormat format = BitmapHelper.Convert(props.PixelFormat);

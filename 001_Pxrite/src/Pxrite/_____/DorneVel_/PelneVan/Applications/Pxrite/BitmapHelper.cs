@@ -214,6 +214,11 @@ namespace PelneVan.Applications.Pxrite
 
             var region = sprite.Image.Region;
             var bmp = (region != null) ? sprite.Image.Bitmap.Crop(region, palette.BackgroundColorIndex) : sprite.Image.Bitmap;
+            if (bmp == null)
+            {
+                return null;
+            }
+
             var size = bmp.Size;
             var r = new Rect2I(size);
             WriteableBitmap wb = null;
