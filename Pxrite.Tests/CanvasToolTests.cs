@@ -136,6 +136,13 @@ namespace PelneVan.Applications.Pxrite.Tests
             this.Drag(this.toolbox.Toolset.Pencil, new Vector2I(0, 0), new Vector2I(200, 50));
             Assert.Equal(new[] { this.sprite, other }, this.screen.SelectedSprites);
             Assert.Same(this.toolbox.Toolset.Pencil, this.toolbox.SelectedTool);
+
+            // Ctrl-click with no sprite focused selects just the clicked one
+            this.screen.FocusedSprite = null;
+            this.screen.SelectedSprites.Clear();
+            this.toolbox.IsCtrlDown = true;
+            this.Drag(this.toolbox.Toolset.SpritePicker, new Vector2I(101, 11), new Vector2I(101, 11));
+            Assert.Equal(new[] { other }, this.screen.SelectedSprites);
         }
 
         [Fact]

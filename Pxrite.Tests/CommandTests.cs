@@ -60,6 +60,40 @@ namespace PelneVan.Applications.Pxrite.Tests
             Assert.Equal(new[] { above, this.sprite }, this.screen.Sprites);
             this.history.Undo();
             Assert.Equal(new[] { this.sprite, above }, this.screen.Sprites);
+
+            // a swap may reach either end of the list
+            var top = this.AddSprite(this.image, new Vector2I(300, 300));
+            Assert.True(this.history.Execute("swap", ProjectOperations.SwapItem(this.screen.Sprites, above, -1)));
+            Assert.Equal(new[] { above, this.sprite, top }, this.screen.Sprites);
+            this.history.Undo();
+            Assert.True(this.history.Execute("swap", ProjectOperations.SwapItem(this.screen.Sprites, above, 1)));
+            Assert.Equal(new[] { this.sprite, top, above }, this.screen.Sprites);
+            this.history.Undo();
+
+            // sprites given out of their order go back to their places on Undo
+            Assert.True(this.history.Execute("z-order", this.project.SetZOrder(DateTime.Now, new[] { top, this.sprite }, 1)));
+            Assert.Equal(new[] { above, top, this.sprite }, this.screen.Sprites);
+            this.history.Undo();
+            Assert.Equal(new[] { this.sprite, above, top }, this.screen.Sprites);
+        }
+
+        [Fact]
+        public void SpritePropsFollowAndApplyTheSprite()
+        {
+            var props = new SpriteProps { Sprite = this.sprite };
+            this.sprite.Info.Title = "Hero";
+            this.sprite.Location = new Vector2I(7, 9);
+            Assert.Equal("Hero", props.Title);
+            Assert.Equal(new Vector2I(7, 9), props.Location);
+
+            var other = this.AddSprite(this.image, Vector2I.Zero);
+            var edit = props.Copy();
+            edit.Palette = new ColorPalette();
+            edit.SetTo(other);
+            Assert.Equal("Hero", other.Info.Title);
+            Assert.Equal(new Vector2I(7, 9), other.Location);
+            Assert.Same(edit.Palette, other.Palette);
+            Assert.True(edit.IsEqualTo(new SpriteProps { Sprite = other }));
         }
 
         [Fact]

@@ -33,6 +33,35 @@ namespace PelneVan.Applications.Pxrite.Tests
             history.Redo();
             Assert.Same(screen, Assert.Single(project.Screens));
             Assert.Same(image, Assert.Single(project.Images));
+
+            // a macro of several operations is one unsaved operation, as its Undo is
+            history.ResetUnsavedOperationCount();
+            history.BeginMacro("macro");
+            history.Execute("first", project.NewDefaultScreen(DateTime.Now));
+            history.Execute("second", project.NewDefaultScreen(DateTime.Now));
+            history.CloseMacro();
+            Assert.Equal(3, project.Screens.Count);
+            Assert.Equal(1, history.UnsavedOperationCount);
+            history.Undo();
+            Assert.Same(screen, Assert.Single(project.Screens));
+            Assert.Equal(0, history.UnsavedOperationCount);
+        }
+
+        [Fact]
+        public void FocusedPaletteFollowsTheSpriteOfTheFocusedScreen()
+        {
+            var history = new UndoableOperationHistory();
+            var project = Fixtures.NewProject(history);
+            var first = project.FocusedScreen;
+            history.Execute(project.NewDefaultScreen(DateTime.Now));
+            var second = project.FocusedScreen;
+            Assert.NotSame(first, second);
+
+            project.FocusedScreen = first;
+            Assert.Same(first.FocusedSprite.Image.Palette, project.FocusedPalette);
+            var palette = new ColorPalette();
+            first.FocusedSprite.Palette = palette;
+            Assert.Same(palette, project.FocusedPalette);
         }
 
         [Fact]

@@ -73,6 +73,12 @@ namespace PelneVan.Applications.Pxrite.Tests
         }
 
         [Fact]
+        public void PathIsMadeRelativeToItsDirectory()
+        {
+            Assert.Equal("c.png", PathHelper.MakeRelative(Path.Combine("a", "b", "c.png"), Path.Combine("a", "b")));
+        }
+
+        [Fact]
         public void SaveKeepsBackupsAndDeleteBackupsKeepsTheNewest()
         {
             var directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;

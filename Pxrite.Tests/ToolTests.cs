@@ -38,5 +38,13 @@ namespace PelneVan.Applications.Pxrite.Tests
             history.Undo();
             Assert.Equal(0, bitmap.GetPixel(new Vector2I(3, 2)));
         }
+
+        [Fact]
+        public void RectangleShrunkPastItsSizeIsEmpty()
+        {
+            var rect = Rect2I.Resize(new Rect2I(0, 0, 4, 6), -3);
+            Assert.True(rect.IsEmpty);
+            Assert.Equal(Vector2I.Zero, rect.Size);
+        }
     }
 }

@@ -77,6 +77,9 @@ namespace PelneVan.Applications.Pxrite.Model
 			if (sprite == null) {
 				throw new ArgumentNullException("sprite");
 			}
+			Title = sprite.Info.Title;
+			Location = sprite.Location;
+			Palette = sprite.Palette;
 			TransparentBackground = sprite.TransparentBackground;
 			Updated.Notify(this, NotifyArgs.Empty);
 		}
@@ -85,6 +88,9 @@ namespace PelneVan.Applications.Pxrite.Model
 			if (sprite == null) {
 				throw new ArgumentNullException("sprite");
 			}
+			sprite.Info.Title = Title;
+			sprite.Location = Location;
+			sprite.Palette = Palette;
 			sprite.TransparentBackground = TransparentBackground;
 		}
 	}

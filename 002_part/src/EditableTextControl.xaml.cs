@@ -74,7 +74,11 @@ namespace PelneVan.Wpf
             switch (e.Key)
             {
                 case Key.Return:
+                    IsEditing = false;
+                    break;
                 case Key.Escape:
+                    // discard the edit before leaving edit mode updates the binding source
+                    textBox.GetBindingExpression(TextBox.TextProperty).UpdateTarget();
                     IsEditing = false;
                     break;
             }

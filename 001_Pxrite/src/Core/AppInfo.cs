@@ -51,7 +51,7 @@ namespace PelneVan.Core
 			}
 
 			var productDate = attributes.OfType<ProductDateAttribute>().FirstOrDefault();
-			if (productDate != null)
+			if (productDate != null && productDate.Date != default(DateTime))
 			{
 				ProductDate = productDate.Date;
 			}

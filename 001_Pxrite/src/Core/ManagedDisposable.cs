@@ -22,6 +22,11 @@ namespace PelneVan.Core
 
 		protected virtual void Dispose(bool disposing)
 		{
+			if (IsDisposed)
+			{
+				return;
+			}
+
 			if (disposing)
 			{
 				DisposeManagedResources();

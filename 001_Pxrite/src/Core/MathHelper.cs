@@ -144,7 +144,7 @@ namespace PelneVan.Core
 			{
 				return 0;
 			}
-			return value1 * value2 / GetGreatestCommonDivisor(value1, value2);
+			return value1 / GetGreatestCommonDivisor(value1, value2) * value2;
 		}
 
 		public static int GetGreatestCommonDivisor(int value1, int value2)

@@ -475,7 +475,15 @@ namespace PelneVan.Applications.Pxrite
 
 		private void pasteColorButton_Click(object sender, RoutedEventArgs e)
 		{
-			string text = Clipboard.GetText();
+			string text;
+			try
+			{
+				text = Clipboard.GetText();
+			}
+			catch (COMException)
+			{
+				return;
+			}
 			Rgba32Color left = Rgba32Color.DecodeHexRgb(text);
 			if (left == Rgba32Colors.Transparent)
 			{

@@ -56,6 +56,7 @@ namespace PelneVan.Applications.Pxrite
 
             control.MouseMove += (sender, e) =>
             {
+                if (e.LeftButton != System.Windows.Input.MouseButtonState.Pressed) previewData = null;
                 if (previewData == null) return;
 
                 var point = e.GetPosition(control);

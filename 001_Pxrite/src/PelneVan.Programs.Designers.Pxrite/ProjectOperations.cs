@@ -276,10 +276,10 @@ namespace PelneVan.Applications.Pxrite.Model
             if (oldIndex < 0)
                 return null;
 
-            if (oldIndex + delta <= 0)
+            if (oldIndex + delta < 0)
                 return null;
 
-            if (oldIndex + delta >= list.Count - 1)
+            if (oldIndex + delta > list.Count - 1)
                 return null;
 
             return new UndoableOperation
@@ -409,7 +409,7 @@ namespace PelneVan.Applications.Pxrite.Model
                 {
                     for (var i = index2 + itemsCopy.Length - 1; i >= index2; i--)
                         list.RemoveAt(i);
-                    for (var i = 0; i < itemsCopy.Length; i++)
+                    foreach (var i in Enumerable.Range(0, itemsCopy.Length).OrderBy(x => oldIndices[x]))
                         list.Insert(oldIndices[i], itemsCopy[i]);
                 },
             };
@@ -1047,7 +1047,7 @@ namespace PelneVan.Applications.Pxrite.Model
             if (items1.Length == 0)
                 return null;
 
-            var imageTitles = project.Images.Select(x => x.Info.Title).ToArray();
+            var imageTitles = project.Images.Select(x => x.Info.Title).ToList();
             var copyedImages = new Dictionary<Sprite, Image>();
 
             var copyedImages2 = items1.Select(sprite =>
@@ -1056,6 +1056,7 @@ namespace PelneVan.Applications.Pxrite.Model
                 copyedImage.Info.Uuid = Guid.NewGuid();
                 copyedImage.Info.CreationTime = now;
                 copyedImage.Info.Title = ProjectOperations.MakeCloneTitle(sprite.Image.Info.Title, imageTitles);
+                imageTitles.Add(copyedImage.Info.Title);
                 copyedImages.Add(sprite, copyedImage);
                 return copyedImage;
             }).ToArray();

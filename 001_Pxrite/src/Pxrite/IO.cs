@@ -73,6 +73,11 @@ namespace PelneVan.IO
             this.AssertNotDisposed();
 
             var line = this.baseReader.ReadLine();
+            string next;
+            while (line != null && line.Count(c => c == DoubleQuoteChar) % 2 != 0 && (next = this.baseReader.ReadLine()) != null)
+            {
+                line += Environment.NewLine + next;
+            }
             if (line != null)
             {
                 this.ReadRow(line);
@@ -238,8 +243,12 @@ namespace PelneVan.IO
                         this.builder = new StringBuilder();
                         this.IsRunning = true;
                     }
+                    else if (code == -1 && this.lastCode == CsvReader.FieldSeparatorChar) // "\"a\","
+                    {
+                        result = string.Empty;
+                    }
 
-                    this.lastCode = code != CsvReader.DoubleQuoteChar ? code : 0;
+                    this.lastCode = 0;
                 }
 
                 return result;
@@ -310,6 +319,8 @@ namespace PelneVan.IO
                             break;
 
                         case ',':
+                        case '\r':
+                        case '\n':
                             quott = true;
                             break;
                     }
@@ -613,7 +624,7 @@ namespace PelneVan.IO
 
             Func<string, string> format = (value) => { return @"file:///C:/" + value.Replace(Path.DirectorySeparatorChar, '/'); };
             var uriParent = new Uri(format(target), UriKind.Absolute);
-            var uriCurrent = new Uri(format(currentDirectory), UriKind.Absolute);
+            var uriCurrent = new Uri(format(currentDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar), UriKind.Absolute);
             var uriResult = uriCurrent.MakeRelativeUri(uriParent);
             return Uri.UnescapeDataString(uriResult.ToString());
         }
@@ -661,7 +672,7 @@ namespace PelneVan.IO
                 return;
             }
 
-            paths.Remove(value);
+            paths.RemoveAll(x => string.Equals(x, value, StringComparison.OrdinalIgnoreCase));
             paths.Add(value);
 
             Modified = true;

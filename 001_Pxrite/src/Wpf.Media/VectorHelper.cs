@@ -38,7 +38,7 @@ namespace PelneVan.Media.Wpf
         /// <returns>変換された2次元ベクトル構造体を返します。</returns>
         public static Vector2I ToVector2I(this Point value)
         {
-            return new Vector2I((int)value.X, (int)value.Y);
+            return new Vector2I((int)Math.Floor(value.X), (int)Math.Floor(value.Y));
         }
 
         /// <summary>

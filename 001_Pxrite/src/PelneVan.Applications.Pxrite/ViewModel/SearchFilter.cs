@@ -39,7 +39,7 @@ namespace PelneVan.Applications.Pxrite.ViewModel
       #endregion
  
       #region それ以外の場合
-      if (data.Title == null) return true;
+      if (data.Title == null) return false;
       return terms.All(term => data.Title.IndexOf(term, StringComparison.OrdinalIgnoreCase) >= 0);
  
       #endregion

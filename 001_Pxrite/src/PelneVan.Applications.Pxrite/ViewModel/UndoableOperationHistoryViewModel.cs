@@ -106,7 +106,7 @@ namespace PelneVan.Applications.Pxrite.ViewModel
       this.pages = new string[newPageCount];
       for (int i = 0; i < newPageCount; i++)
         this.pages[i] = Serializer.Encode(i + 1);
-      if (isLastPage || operationCount == 0)
+      if (isLastPage || operationCount == 0 || this.pageIndex >= newPageCount)
         this.pageIndex = newPageCount - 1;
       OnPropertyChanged(new PropertyChangedEventArgs("PageIndex"));
       OnPropertyChanged(new PropertyChangedEventArgs("Pages"));

@@ -202,7 +202,7 @@ namespace PelneVan.Applications.Pxrite.Model
 				PreviousFocusedScreen = focusedScreen;
 				focusedScreen = value;
 				focusedScreenChanged.Notify(this, NotifyArgs.Empty);
-				UpdateFocused();
+				focusedSpriteChanged(this, NotifyArgs.Empty);
 			}
 		}
 

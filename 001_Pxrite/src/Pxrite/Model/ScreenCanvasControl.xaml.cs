@@ -556,8 +556,8 @@ namespace PelneVan.Applications.Pxrite
 
             var zoom = screen.Zoom;
             var isPencilSelected = Workspace.Instance.Toolbox.SelectedTool == Workspace.Instance.Toolbox.Toolset.Pencil;
-            var x = zoomedPoint.X / zoom;
-            var y = zoomedPoint.Y / zoom;
+            var x = (int)Math.Floor(zoomedPoint.X / (double)zoom);
+            var y = (int)Math.Floor(zoomedPoint.Y / (double)zoom);
             value = new Vector2I(x, y);
 
             if (zoom >= 8)
@@ -565,8 +565,8 @@ namespace PelneVan.Applications.Pxrite
                 if (isPencilSelected && Workspace.Instance.Toolbox.IsDrawing)
                 {
                     // 描画中はピクセル中央付近の十字または円の内側にあるときだけ位置を更新する
-                    var p1 = Vector2I.Abs(zoomedPoint);
-                    var p2 = Vector2I.Abs(value) * zoom;
+                    var p1 = zoomedPoint;
+                    var p2 = value * zoom;
                     var p3 = p2 + zoom / 2 - 1;
 
                     var l1 = new Rect2I(p2.X, p3.Y, zoom, 2);

@@ -50,7 +50,7 @@ namespace PelneVan.Applications.Pxrite.Model
                     }
                     else
                     {
-                        if ( pickedSprite != screen.FocusedSprite && !screen.SelectedSprites.Contains( screen.FocusedSprite ) )
+                        if ( screen.FocusedSprite != null && pickedSprite != screen.FocusedSprite && !screen.SelectedSprites.Contains( screen.FocusedSprite ) )
                             screen.SelectedSprites.Add( screen.FocusedSprite );
 
                         screen.SelectedSprites.Add( pickedSprite );

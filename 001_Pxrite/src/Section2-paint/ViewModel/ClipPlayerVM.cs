@@ -55,6 +55,8 @@ namespace PelneVan.Applications.Pxrite.ViewModel
 				}
 
 				this.clip = value;
+				this.OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Clip"));
+				this.OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Background"));
                 this.Rewind();
 			}
 		}

@@ -485,6 +485,7 @@ namespace PelneVan.Media {
 			
 			this.size.X += delta * 2;
 			this.size.Y += delta * 2;
+			ClampSize(ref this.size);
 		}
 
 		/// <summary>

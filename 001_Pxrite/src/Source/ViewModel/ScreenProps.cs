@@ -50,6 +50,7 @@ namespace PelneVan.Applications.Pxrite.ViewModel
 
                 this.isEditMode = value;
                 this.OnPropertyChanged(new PropertyChangedEventArgs("IsEditMode"));
+                this.OnPropertyChanged(new PropertyChangedEventArgs("WindowTitle"));
                 this.OnPropertyChanged(new PropertyChangedEventArgs("ApplyButtonName"));
             }
         }

@@ -108,7 +108,7 @@ namespace PelneVan.Operations
         /// </summary>
         public void Clear()
         {
-            if (!this.undoStack.Any() && !this.redoStack.Any())
+            if (!this.undoStack.Any() && !this.redoStack.Any() && this.currentMacro == null)
             {
                 return;
             }
@@ -137,6 +137,7 @@ namespace PelneVan.Operations
             this.redoStack.Clear();
             // 操作履歴に登録
             this.undoStack.Push(operation);
+            this.UnsavedOperationCount++;
             // 表示状態であれば更新を通知
             if (operation.Visible)
             {
@@ -171,7 +172,6 @@ namespace PelneVan.Operations
             operation.Label = label;
             // 実行
             operation.Execute();
-            this.UnsavedOperationCount++;
             // 登録
             this.Append(operation);
             return true;

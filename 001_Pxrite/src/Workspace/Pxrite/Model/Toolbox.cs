@@ -120,6 +120,11 @@ namespace PelneVan.Applications.Pxrite.Model
                             this.projectObserver.DetachAll();
                             this.projectObserver=null;
                         }
+                        if (this.paletteObserver!=null)
+                        {
+                            this.paletteObserver.DetachAll();
+                            this.paletteObserver=null;
+                        }
                     }
 
                     this.project=value;

@@ -50,7 +50,7 @@ namespace PelneVan.Applications.Pxrite
             BitmapDecoder decoder = null;
             try
             {
-                decoder = BitmapDecoder.Create(new Uri(fileInfo.FullName), BitmapCreateOptions.PreservePixelFormat | BitmapCreateOptions.IgnoreImageCache, BitmapCacheOption.None);
+                decoder = BitmapDecoder.Create(new Uri(fileInfo.FullName), BitmapCreateOptions.PreservePixelFormat | BitmapCreateOptions.IgnoreImageCache, BitmapCacheOption.OnLoad);
             }
             catch (NotSupportedException)
             {
