@@ -157,11 +157,11 @@ namespace PelneVan.Core
 			{
 				return value1;
 			}
-			int index;
-			while ((index = value1 % value2) != 0)
+			int remainder;
+			while ((remainder = value1 % value2) != 0)
 			{
 				value1 = value2;
-				value2 = index;
+				value2 = remainder;
 			}
 			return value2;
 		}

@@ -60,10 +60,10 @@ namespace PelneVan.Core
 				return;
 			}
 
-			var features = from item in handlers
+			var liveHandlers = from item in handlers
 						   where item.IsAlive
 						   select item;
-			foreach (var reference in features.ToArray())
+			foreach (var reference in liveHandlers.ToArray())
 			{
 				var handler = reference.Target as NotifyHandler<TArgs>;
 				if (handler != null)
@@ -71,7 +71,7 @@ namespace PelneVan.Core
 					handler(sender, args);
 				}
 			}
-			handlers = features.ToList();
+			handlers = liveHandlers.ToList();
 			if (handlers.Count == 0)
 			{
 				handlers = null;

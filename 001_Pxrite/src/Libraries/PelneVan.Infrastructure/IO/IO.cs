@@ -111,7 +111,7 @@ namespace PelneVan.IO
 
             for (int i = 0; i <= line.Length; ++i)
             {
-                var code = (i < line.Length) ? (int)line[i] : -1;
+                var code = (i < line.Length) ? line[i] : -1;
 
                 foreach (var scanner in this.scanners)
                 {
@@ -178,7 +178,7 @@ namespace PelneVan.IO
                     switch (code)
                     {
                         case -1: // -1 is EOF.
-                            if (this.lastCode == (int)CsvReader.FieldSeparatorChar) // "a,"
+                            if (this.lastCode == CsvReader.FieldSeparatorChar) // "a,"
                             {
                                 result = string.Empty;
                             }
@@ -306,7 +306,7 @@ namespace PelneVan.IO
             }
 
             var builder = new StringBuilder();
-            var quott = false;
+            var needsQuotes = false;
             if (!string.IsNullOrEmpty(value))
             {
                 foreach (var c in value)
@@ -315,25 +315,25 @@ namespace PelneVan.IO
                     {
                         case '"':
                             builder.Append(c);
-                            quott = true;
+                            needsQuotes = true;
                             break;
 
                         case ',':
                         case '\r':
                         case '\n':
-                            quott = true;
+                            needsQuotes = true;
                             break;
                     }
                     builder.Append(c);
                 }
             }
 
-            if (quott)
+            if (needsQuotes)
             {
                 this.baseWriter.Write('\"');
             }
             this.baseWriter.Write(builder.ToString());
-            if (quott)
+            if (needsQuotes)
             {
                 this.baseWriter.Write('\"');
             }
@@ -451,7 +451,7 @@ namespace PelneVan.IO
                 Directory.CreateDirectory(directory);
             }
 
-            var tempPath = FileHelper.AppendExtenstion(path, ".$$$");
+            var tempPath = FileHelper.AppendExtension(path, ".$$$");
             using (var stream = new FileStream(tempPath, FileMode.Create, FileAccess.Write))
             {
                 action(stream);
@@ -459,7 +459,7 @@ namespace PelneVan.IO
 
             if (File.Exists(tempPath))
             {
-                var backupPath = FileHelper.AppendExtenstion(path, Serializer.Encode(DateTime.Now, ".yyyyMMddHHmmss.bak"));
+                var backupPath = FileHelper.AppendExtension(path, Serializer.Encode(DateTime.Now, ".yyyyMMddHHmmss.bak"));
                 File.Delete(backupPath);
 
                 var timestamp = DateTime.Now;
@@ -589,7 +589,7 @@ namespace PelneVan.IO
             }
         }
 
-        private static string AppendExtenstion(string path, string value)
+        private static string AppendExtension(string path, string value)
         {
             return Path.ChangeExtension(path, Path.GetExtension(path) + value);
         }
@@ -623,9 +623,9 @@ namespace PelneVan.IO
             }
 
             Func<string, string> format = (value) => { return @"file:///C:/" + value.Replace(Path.DirectorySeparatorChar, '/'); };
-            var uriParent = new Uri(format(target), UriKind.Absolute);
+            var uriTarget = new Uri(format(target), UriKind.Absolute);
             var uriCurrent = new Uri(format(currentDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar), UriKind.Absolute);
-            var uriResult = uriCurrent.MakeRelativeUri(uriParent);
+            var uriResult = uriCurrent.MakeRelativeUri(uriTarget);
             return Uri.UnescapeDataString(uriResult.ToString());
         }
     }

@@ -96,7 +96,7 @@ namespace PelneVan.Media
                 return default(HsbColor);
             }
 
-            var brightness = (float)max / (float)byte.MaxValue;
+            var brightness = (float)max / byte.MaxValue;
             var min = Math.Min(Math.Min(r, g), b);
             var sub = max - min;
             var saturation = sub / (float)max;

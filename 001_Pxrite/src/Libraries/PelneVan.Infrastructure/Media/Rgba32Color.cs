@@ -393,7 +393,7 @@ namespace PelneVan.Media {
 		/// <param name="value">The value to apply to value.</param>
 		public static void SetRgbaA(ref int rgba, byte value) {
 			const int mask = -256;
-			rgba = (rgba & mask) | (byte)value;
+			rgba = (rgba & mask) | value;
 		}
 
 		/// <summary>
@@ -494,9 +494,9 @@ namespace PelneVan.Media {
 		}
 
 		public static string EncodeHexRgb(Rgba32Color value) {
-			string hexRed = PelneVan.Core.Serializer.Encode((int)value.R, "X2");
-			string hexGreen = PelneVan.Core.Serializer.Encode((int)value.G, "X2");
-			string hexBlue = PelneVan.Core.Serializer.Encode((int)value.B, "X2");
+			string hexRed = PelneVan.Core.Serializer.Encode(value.R, "X2");
+			string hexGreen = PelneVan.Core.Serializer.Encode(value.G, "X2");
+			string hexBlue = PelneVan.Core.Serializer.Encode(value.B, "X2");
 
 			return '#' + hexRed + hexGreen + hexBlue;
 

@@ -32,21 +32,21 @@ namespace PelneVan.Media
                 return imageSize;
             }
             // 幅に合わせるか高さに合わせるかを判定
-            var toFit = false;
+            var fitToWidth = false;
             if (containerSize.X == containerSize.Y)
             {
                 // コンテナのサイズが正方形なら長辺のサイズを基に判定
-                toFit = (Math.Max(imageSize.X, imageSize.Y) == imageSize.X);
+                fitToWidth = (Math.Max(imageSize.X, imageSize.Y) == imageSize.X);
             }
             else
             {
                 // そうでなければ画像とコンテナの縦横比を基に判定
-                toFit = ((long)imageSize.X * containerSize.Y >= (long)imageSize.Y * containerSize.X);
+                fitToWidth = ((long)imageSize.X * containerSize.Y >= (long)imageSize.Y * containerSize.X);
             }
             // 画像の縦横比を計算
-            var aspect = (double)imageSize.X / (double)imageSize.Y;
+            var aspect = (double)imageSize.X / imageSize.Y;
             var size = Vector2I.Zero;
-            if (toFit)
+            if (fitToWidth)
             {
                 // コンテナの幅に合わせてリサイズ
                 size.X = containerSize.X;
