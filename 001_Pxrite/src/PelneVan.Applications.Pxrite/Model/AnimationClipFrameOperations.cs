@@ -50,19 +50,19 @@ public static class AnimationClipFrameOperations {
 	/// <param name="index">The zero-based index that specifies where the <paramref name="frames"/> is to be inserted.</param>
 	/// <returns>An <see cref="UndoableOperation"/> object respresenting the operation.</returns>
 	public static UndoableOperation Move(DateTime now, IEnumerable<AnimationClipFrame> frames, int index) {
-		var f = SortByIndex(frames);
-		if (f == null) {
+		var sortedFrames = SortByIndex(frames);
+		if (sortedFrames == null) {
 			return null;
 		}
-		var clip = GetClip(f);
+		var clip = GetClip(sortedFrames);
 		if (clip == null) {
 			return null;
 		}
-		var op = ProjectOperations.MoveItems(clip.Frames, f, index);
+		var op = ProjectOperations.MoveItems(clip.Frames, sortedFrames, index);
 		if (op == null) {
 			return null;
 		}
-		var result = new EntityOperation<AnimationClipFrame>(f, MoveOperationCode) { Time = now };
+		var result = new EntityOperation<AnimationClipFrame>(sortedFrames, MoveOperationCode) { Time = now };
 		result.Append(op);
 		result.Append(MetadataOperations.SetModificationTime(clip.Info, now));
 		return result;
@@ -101,11 +101,11 @@ public static class AnimationClipFrameOperations {
 	/// <param name="newValue">The new value of each <see cref="AnimationClipFrame.Duration"/> property of the specified <see cref="AnimationClipFrame"/> objects.</param>
 	/// <returns>An <see cref="UndoableOperation"/> object respresenting the operation.</returns>
 	public static UndoableOperation SetDuration(DateTime now, IEnumerable<AnimationClipFrame> frames, TimeSpan newValue) {
-		var f = SortByIndex(frames);
-		if (f == null) {
+		var sortedFrames = SortByIndex(frames);
+		if (sortedFrames == null) {
 			return null;
 		}
-		var clip = GetClip(f);
+		var clip = GetClip(sortedFrames);
 		if (clip == null) {
 			return null;
 		}
@@ -120,8 +120,8 @@ public static class AnimationClipFrameOperations {
 				},
 			};
 		};
-		var result = new EntityOperation<AnimationClipFrame>(f, SetDurationOperationCode) { Time = now };
-		foreach (var frame in f) {
+		var result = new EntityOperation<AnimationClipFrame>(sortedFrames, SetDurationOperationCode) { Time = now };
+		foreach (var frame in sortedFrames) {
 			result.Append(makeUpdateOp(frame));
 		}
 		result.Append(MetadataOperations.SetModificationTime(clip.Info, now));

@@ -59,11 +59,10 @@ public class Bitmap {
 		var newPixels = newBitmap.pixels;
 		var oldWidth = oldSize.X;
 		var newWidth = newSize.X;
-		var count = oldSize.X;
 		var height = oldSize.Y;
 		for (var y = 0; y < height; y++) {
 			for (var p = 0; p < scaling; p++) {
-				for (var x = 0; x < count; x++) {
+				for (var x = 0; x < oldWidth; x++) {
 					var pixel = oldPixels[x + y * oldWidth];
 					for (var q = 0; q < scaling; q++) {
 						newPixels[x * scaling + q + (y * scaling + p) * newWidth] = pixel;
@@ -115,11 +114,11 @@ public class Bitmap {
 		var leftTop = r.Location;
 		for (var y = 0; y < h; y++) {
 			for (var x = 0; x < w; x++) {
-				var sourcePosition = new Vector2I(x, y);
-				var targetPosition = leftTop + sourcePosition;
+				var offset = new Vector2I(x, y);
+				var sourcePosition = leftTop + offset;
 				int destIndex;
 				int sourceIndex;
-				if (GetPixelIndex(result.size, sourcePosition, out destIndex) && GetPixelIndex(size, targetPosition, out sourceIndex) && region.Contains(targetPosition)) {
+				if (GetPixelIndex(result.size, offset, out destIndex) && GetPixelIndex(size, sourcePosition, out sourceIndex) && region.Contains(sourcePosition)) {
 					result.pixels[destIndex] = this.pixels[sourceIndex];
 				}
 			}
@@ -164,8 +163,7 @@ public class Bitmap {
 			return;
 		}
 		var oldSize = this.size;
-		var rect = new Rect2I(oldSize);
-		var oldBitmap = Copy(rect);
+		var oldBitmap = Copy(new Rect2I(oldSize));
 		this.size = newSize;
 		this.pixels = new byte[newSize.Y * newSize.X];
 		this.BeginPaint();
@@ -318,8 +316,8 @@ public class Bitmap {
 		BitmapHelper.SetPixel<byte> setPixel = null;
 		this.BeginPaint();
 		try {
-			getPixel = getPixel ?? ((i) => (this.pixels[i]));
-			setPixel = setPixel ?? ((i, v) => (this.pixels[i] = v));
+			getPixel = ((i) => (this.pixels[i]));
+			setPixel = ((i, v) => (this.pixels[i] = v));
 			BitmapHelper.Flip(this.size.X, this.size.Y, getPixel, setPixel, mode);
 			paintingPoint1 = Vector2I.Zero;
 			paintingPoint2 = this.size;
@@ -338,7 +336,7 @@ public class Bitmap {
 			this.BeginPaint();
 			try {
 				var newPixels = new byte[pixels.Length];
-				getPixel = getPixel ?? ((i) => (pixels[i]));
+				getPixel = ((i) => (pixels[i]));
 				setPixel = ((i, v) => (newPixels[i] = v));
 				BitmapHelper.Rotate(size.X, size.Y, getPixel, setPixel, mode);
 				this.size = new Vector2I(size.Y, size.X);

@@ -82,12 +82,12 @@ namespace PelneVan.Applications.Pxrite.Model {
 
             // prepare translation map:
             var map = new ColorIndexMap();
-            var temp = new List<byte>(ColorPalette.ColorCount);
-            temp.AddRange(Indices.ByteIndices());
-            temp.RemoveAt(fromIndex);
-            temp.Insert(toIndex, fromIndex);
+            var newOrder = new List<byte>(ColorPalette.ColorCount);
+            newOrder.AddRange(Indices.ByteIndices());
+            newOrder.RemoveAt(fromIndex);
+            newOrder.Insert(toIndex, fromIndex);
             foreach (var i in Indices.ByteIndices()) {
-                map[temp[i]] = i;
+                map[newOrder[i]] = i;
             }
 
             // prepare color list:

@@ -32,22 +32,22 @@ namespace PelneVan.Applications.Pxrite.Model
 			var sourceWidth = sourceBounds.SizeX;
 			var sourceHeight = sourceBounds.SizeY;
 
-			for (var i2 = 0; i2 < sourceHeight; i2++)
+			for (var y = 0; y < sourceHeight; y++)
 			{
-				var sourceI2 = sourceY1 + i2;
+				var sourceY = sourceY1 + y;
 
-				for (var c = 0; c < scaling; c++)
+				for (var repeatY = 0; repeatY < scaling; repeatY++)
 				{
-					for (var i1 = 0; i1 < sourceWidth; i1++)
+					for (var x = 0; x < sourceWidth; x++)
 					{
-						var sourceI1 = sourceX1 + i1;
-						var key = (Byte)bitmap.GetPixel(new Vector2I(sourceI1, sourceI2));
+						var sourceX = sourceX1 + x;
+						var key = (Byte)bitmap.GetPixel(new Vector2I(sourceX, sourceY));
 						var value = transparentBackground && key == palette.BackgroundColorIndex ? 0 : palette.GetColor(key).Argb;
 
 						if (!overwrite && value == 0) continue;
 
-						for (var cs = 0; cs < scaling; cs++)
-							*(p + (locationX + sourceI1) * scaling + cs + ((locationY + sourceI2) * scaling + c) * bufferWidth) = value;
+						for (var repeatX = 0; repeatX < scaling; repeatX++)
+							*(p + (locationX + sourceX) * scaling + repeatX + ((locationY + sourceY) * scaling + repeatY) * bufferWidth) = value;
 					}
 				}
 			}

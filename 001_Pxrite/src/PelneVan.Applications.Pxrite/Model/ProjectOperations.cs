@@ -43,7 +43,7 @@ namespace PelneVan.Applications.Pxrite.Model
                 .OrderByDescending(x => x)
                 .FirstOrDefault();
 
-            return name + "*" + ((number.HasValue ? number.GetValueOrDefault() : 0) + 1);
+            return name + "*" + ((number ?? 0) + 1);
         }
 
         public static ColorPalette MakePalette(this Project project, DateTime now, ImageProps props)
@@ -192,9 +192,9 @@ namespace PelneVan.Applications.Pxrite.Model
                 return null;
 
             var sprites = ScreenObjectOperations.ToArray<Sprite>(screen.SelectedOrFocusedSprites);
-            var item1 = ScreenObjectOperations.MoveLocation(sprites, delta);
+            var moveSprites = ScreenObjectOperations.MoveLocation(sprites, delta);
 
-            if (item1 == null)
+            if (moveSprites == null)
                 return null;
 
             var frames = sprites.Select(x =>
@@ -207,12 +207,12 @@ namespace PelneVan.Applications.Pxrite.Model
                 return null;
             });
 
-            var item2 = ScreenObjectOperations.MoveLocation(ScreenObjectOperations.ToArray<AnimationClipFrame>(frames), delta);
+            var moveFrames = ScreenObjectOperations.MoveLocation(ScreenObjectOperations.ToArray<AnimationClipFrame>(frames), delta);
 
             var result = new MacroOperation();
             result.Time = now;
-            result.Append(item1);
-            result.Append(item2);
+            result.Append(moveSprites);
+            result.Append(moveFrames);
             result.Append(MetadataOperations.SetModificationTime(screen.Info, now));
 
             return result;
@@ -371,30 +371,30 @@ namespace PelneVan.Applications.Pxrite.Model
                 return null;
 
             var clampedIndex = Math.Max(0, Math.Min(index, list.Count - 1));
-            var index2 = clampedIndex;
+            var insertIndex = clampedIndex;
 
             var oldIndices = new int[itemsCopy.Length];
             for (var i = 0; i < itemsCopy.Length; i++)
             {
                 if ((oldIndices[i] = list.IndexOf(itemsCopy[i])) <= clampedIndex)
-                    index2--;
+                    insertIndex--;
             }
-            if (index2 < clampedIndex)
-                index2++;
+            if (insertIndex < clampedIndex)
+                insertIndex++;
 
             Action<IList<T>> insert = x =>
             {
                 var j = 0;
                 foreach (var item in itemsCopy)
                 {
-                    x.Insert(index2 + j, item);
+                    x.Insert(insertIndex + j, item);
                     j++;
                 }
             };
 
-            var test = list.Where(x => !itemsCopy.Contains(x)).ToList();
-            insert(test);
-            if (test.SequenceEqual(list))
+            var preview = list.Where(x => !itemsCopy.Contains(x)).ToList();
+            insert(preview);
+            if (preview.SequenceEqual(list))
                 return null;
 
             return new UndoableOperation
@@ -407,7 +407,7 @@ namespace PelneVan.Applications.Pxrite.Model
                 },
                 UndoMethod = () =>
                 {
-                    for (var i = index2 + itemsCopy.Length - 1; i >= index2; i--)
+                    for (var i = insertIndex + itemsCopy.Length - 1; i >= insertIndex; i--)
                         list.RemoveAt(i);
                     foreach (var i in Enumerable.Range(0, itemsCopy.Length).OrderBy(x => oldIndices[x]))
                         list.Insert(oldIndices[i], itemsCopy[i]);
@@ -558,11 +558,11 @@ namespace PelneVan.Applications.Pxrite.Model
                     location += new Vector2I(sprite.Size.X, 0);
                     return sprite;
                 }).ToArray();
-                var sprites2Index = screen.Sprites.Count;
+                var spriteIndex = screen.Sprites.Count;
                 foreach (var sprite in sprites)
                 {
-                    result.Append(InsertItem(screen.Sprites, sprites2Index, sprite));
-                    sprites2Index++;
+                    result.Append(InsertItem(screen.Sprites, spriteIndex, sprite));
+                    spriteIndex++;
                 }
 
                 result.Append(MetadataOperations.SetModificationTime(screen.Info, now));
@@ -846,10 +846,10 @@ namespace PelneVan.Applications.Pxrite.Model
             if (items.Length == 0)
                 return null;
 
-            var items2 = items.Select(x => x.CreateCopy()).ToArray();
+            var newSprites = items.Select(x => x.CreateCopy()).ToArray();
 
-            var delta = GetNewSpriteLocationDelta(items2);
-            foreach (var item in items2)
+            var delta = GetNewSpriteLocationDelta(newSprites);
+            foreach (var item in newSprites)
                 item.Location += delta;
 
             var result = new MacroOperation();
@@ -857,15 +857,15 @@ namespace PelneVan.Applications.Pxrite.Model
 
             var itemIndex = screen.Sprites.Count;
 
-            foreach (var item in items2)
+            foreach (var item in newSprites)
             {
                 result.Append(InsertItem(screen.Sprites, itemIndex, item));
                 itemIndex++;
             }
 
             result.Append(MetadataOperations.SetModificationTime(screen.Info, now));
-            result.Append(ScreenOperations.SetFocusedSprite(screen, items2.First()));
-            result.Append(ScreenOperations.SelectNewSprites(screen, items2));
+            result.Append(ScreenOperations.SetFocusedSprite(screen, newSprites.First()));
+            result.Append(ScreenOperations.SelectNewSprites(screen, newSprites));
 
             return result;
         }
@@ -889,25 +889,25 @@ namespace PelneVan.Applications.Pxrite.Model
             if (screen == null)
                 return null;
 
-            var test1 = source.Where(x => x != null).ToArray();
-            if (test1.Length == 0)
+            var sprites = source.Where(x => x != null).ToArray();
+            if (sprites.Length == 0)
                 return null;
 
-            if (!test1.Select(x => x.Image).Distinct().All(x => project.Images.Contains(x)))
+            if (!sprites.Select(x => x.Image).Distinct().All(x => project.Images.Contains(x)))
                 return null;
 
-            var test2 = test1.Select(x => x.Palette);
-            var test3 = test1.Select(x => x.Image.Palette);
-            if (!test2.Concat(test3).Where(x => x != null).Distinct().All(x => project.Palettes.Contains(x)))
+            var spritePalettes = sprites.Select(x => x.Palette);
+            var imagePalettes = sprites.Select(x => x.Image.Palette);
+            if (!spritePalettes.Concat(imagePalettes).Where(x => x != null).Distinct().All(x => project.Palettes.Contains(x)))
                 return null;
 
-            var items2 = test1.Select(x => x.CreateCopy()).ToArray();
+            var newSprites = sprites.Select(x => x.CreateCopy()).ToArray();
 
-            var minX = items2.OrderBy(sprite => sprite.Location.X).Select(sprite => sprite.Location.X).First();
-            var minY = items2.OrderBy(sprite => sprite.Location.Y).Select(sprite => sprite.Location.Y).First();
+            var minX = newSprites.OrderBy(sprite => sprite.Location.X).Select(sprite => sprite.Location.X).First();
+            var minY = newSprites.OrderBy(sprite => sprite.Location.Y).Select(sprite => sprite.Location.Y).First();
 
             var delta = new Vector2I(minX, minY);
-            foreach (var item in items2)
+            foreach (var item in newSprites)
             {
                 item.Location -= delta;
                 item.Location += project.NewSpriteLocation;
@@ -918,15 +918,15 @@ namespace PelneVan.Applications.Pxrite.Model
 
             var itemIndex = screen.Sprites.Count;
 
-            foreach (var item in items2)
+            foreach (var item in newSprites)
             {
                 result.Append(InsertItem(screen.Sprites, itemIndex, item));
                 itemIndex++;
             }
 
             result.Append(MetadataOperations.SetModificationTime(screen.Info, now));
-            result.Append(ScreenOperations.SetFocusedSprite(screen, items2.First()));
-            result.Append(ScreenOperations.SelectNewSprites(screen, items2));
+            result.Append(ScreenOperations.SetFocusedSprite(screen, newSprites.First()));
+            result.Append(ScreenOperations.SelectNewSprites(screen, newSprites));
 
             return result;
         }
@@ -1043,28 +1043,28 @@ namespace PelneVan.Applications.Pxrite.Model
             if (screen == null)
                 return null;
 
-            var items1 = screen.SelectedOrFocusedSprites.Where(x => x != null).Distinct().ToArray();
-            if (items1.Length == 0)
+            var sprites = screen.SelectedOrFocusedSprites.Where(x => x != null).Distinct().ToArray();
+            if (sprites.Length == 0)
                 return null;
 
             var imageTitles = project.Images.Select(x => x.Info.Title).ToList();
-            var copyedImages = new Dictionary<Sprite, Image>();
+            var copiedImages = new Dictionary<Sprite, Image>();
 
-            var copyedImages2 = items1.Select(sprite =>
+            var newImages = sprites.Select(sprite =>
             {
-                var copyedImage = sprite.Image.CreateCopy();
-                copyedImage.Info.Uuid = Guid.NewGuid();
-                copyedImage.Info.CreationTime = now;
-                copyedImage.Info.Title = ProjectOperations.MakeCloneTitle(sprite.Image.Info.Title, imageTitles);
-                imageTitles.Add(copyedImage.Info.Title);
-                copyedImages.Add(sprite, copyedImage);
-                return copyedImage;
+                var copiedImage = sprite.Image.CreateCopy();
+                copiedImage.Info.Uuid = Guid.NewGuid();
+                copiedImage.Info.CreationTime = now;
+                copiedImage.Info.Title = ProjectOperations.MakeCloneTitle(sprite.Image.Info.Title, imageTitles);
+                imageTitles.Add(copiedImage.Info.Title);
+                copiedImages.Add(sprite, copiedImage);
+                return copiedImage;
             }).ToArray();
 
-            var items2 = items1.Select(x => x.CreateCopy(copyedImages[x])).ToArray();
+            var newSprites = sprites.Select(x => x.CreateCopy(copiedImages[x])).ToArray();
 
-            var delta = GetNewSpriteLocationDelta(items2);
-            foreach (var item in items2)
+            var delta = GetNewSpriteLocationDelta(newSprites);
+            foreach (var item in newSprites)
                 item.Location += delta;
 
             var result = new MacroOperation();
@@ -1073,21 +1073,21 @@ namespace PelneVan.Applications.Pxrite.Model
             var imageIndex = project.Images.Count;
             var spriteIndex = screen.Sprites.Count;
 
-            foreach (var item in copyedImages2)
+            foreach (var item in newImages)
             {
                 result.Append(InsertItem(project.Images, imageIndex, item));
                 imageIndex++;
             }
 
-            foreach (var item in items2)
+            foreach (var item in newSprites)
             {
                 result.Append(InsertItem(screen.Sprites, spriteIndex, item));
                 spriteIndex++;
             }
 
             result.Append(MetadataOperations.SetModificationTime(screen.Info, now));
-            result.Append(ScreenOperations.SetFocusedSprite(screen, items2.First()));
-            result.Append(ScreenOperations.SelectNewSprites(screen, items2));
+            result.Append(ScreenOperations.SetFocusedSprite(screen, newSprites.First()));
+            result.Append(ScreenOperations.SelectNewSprites(screen, newSprites));
 
             return result;
         }
@@ -1105,16 +1105,16 @@ namespace PelneVan.Applications.Pxrite.Model
             if (screen == null)
                 return null;
 
-            var items1 = screen.SelectedOrFocusedSprites.Where(x => x != null).Distinct().ToArray();
-            if (items1.Length == 0)
+            var sprites = screen.SelectedOrFocusedSprites.Where(x => x != null).Distinct().ToArray();
+            if (sprites.Length == 0)
                 return null;
 
-            var focusedSprite = items1.Any(x => x == screen.FocusedSprite) ? null : screen.FocusedSprite;
+            var focusedSprite = sprites.Any(x => x == screen.FocusedSprite) ? null : screen.FocusedSprite;
 
             var result = new MacroOperation();
             result.Time = now;
 
-            result.Append(items1.Select(x => RemoveItem(screen.Sprites, x)));
+            result.Append(sprites.Select(x => RemoveItem(screen.Sprites, x)));
             result.Append(MetadataOperations.SetModificationTime(screen.Info, now));
             result.Append(ScreenOperations.SetFocusedSprite(screen, focusedSprite));
             result.Append(ClearList(screen.SelectedSprites));
@@ -1165,13 +1165,13 @@ namespace PelneVan.Applications.Pxrite.Model
             if (screen == null)
                 return null;
 
-            var item1 = SwapItems(screen.Sprites, sprites, delta);
-            if (item1 == null)
+            var operation = SwapItems(screen.Sprites, sprites, delta);
+            if (operation == null)
                 return null;
 
             var result = new MacroOperation();
             result.Time = now;
-            result.Append(item1);
+            result.Append(operation);
             result.Append(MetadataOperations.SetModificationTime(screen.Info, now));
 
             return result;
@@ -1189,13 +1189,13 @@ namespace PelneVan.Applications.Pxrite.Model
             if (screen == null)
                 return null;
 
-            var item1 = MoveItems(screen.Sprites, sprites, index);
-            if (item1 == null)
+            var operation = MoveItems(screen.Sprites, sprites, index);
+            if (operation == null)
                 return null;
 
             var result = new MacroOperation();
             result.Time = now;
-            result.Append(item1);
+            result.Append(operation);
             result.Append(MetadataOperations.SetModificationTime(screen.Info, now));
 
             return result;
@@ -1240,16 +1240,16 @@ namespace PelneVan.Applications.Pxrite.Model
             if (clips == null)
                 return null;
 
-            var test1 = clips.Where(x => x != null).Distinct().ToArray();
-            if (test1.Length == 0)
+            var targetClips = clips.Where(x => x != null).Distinct().ToArray();
+            if (targetClips.Length == 0)
                 return null;
 
-            var screens = test1.Select(x => x.Owner).Distinct().ToArray();
+            var screens = targetClips.Select(x => x.Owner).Distinct().ToArray();
 
             var result = new MacroOperation();
             result.Time = now;
 
-            result.Append(test1.Select(x => RemoveItem(x.Owner.Clips, x)));
+            result.Append(targetClips.Select(x => RemoveItem(x.Owner.Clips, x)));
             result.Append(screens.Select(x => MetadataOperations.SetModificationTime(x.Info, now)));
 
             return result;
@@ -1262,10 +1262,10 @@ namespace PelneVan.Applications.Pxrite.Model
         public static UndoableOperation CopyAnimationClipFramesToScreen(this Project project, DateTime now, IEnumerable<AnimationClipFrame> frames, bool move)
         {
             if (project == null)
-                return null; ;
+                return null;
 
-            var frames1 = AnimationClipFrameOperations.SortByIndex(frames);
-            if (frames1 == null)
+            var sortedFrames = AnimationClipFrameOperations.SortByIndex(frames);
+            if (sortedFrames == null)
                 return null;
 
             var clip = AnimationClipFrameOperations.GetClip(frames);
@@ -1281,36 +1281,36 @@ namespace PelneVan.Applications.Pxrite.Model
 
             if (move)
             {
-                result.Append(frames1.Select(x => RemoveItem(clip.Frames, x)));
+                result.Append(sortedFrames.Select(x => RemoveItem(clip.Frames, x)));
                 result.Append(MetadataOperations.SetModificationTime(clip.Info, now));
             }
 
-            var items2 = new List<Sprite>();
+            var newSprites = new List<Sprite>();
             var spriteLocation = project.NewSpriteLocation;
             var spriteLocationDelta = new Vector2I(clip.Size.X, 0);
 
-            foreach (var frame in frames1)
+            foreach (var frame in sortedFrames)
             {
-                var frameMove = frame.Location;
+                var frameLocation = frame.Location;
                 foreach (var sprite in CloneableEntityHelper.CreateCopies(frame.Sprites))
                 {
-                    sprite.Location += spriteLocation - frameMove;
-                    items2.Add(sprite);
+                    sprite.Location += spriteLocation - frameLocation;
+                    newSprites.Add(sprite);
                 }
                 spriteLocation += spriteLocationDelta;
             }
 
-            if (items2.Count > 0)
+            if (newSprites.Count > 0)
             {
                 var index = screen.Sprites.Count;
-                foreach (var item in items2)
+                foreach (var item in newSprites)
                 {
                     result.Append(InsertItem(screen.Sprites, index, item));
                     index++;
                 }
                 result.Append(MetadataOperations.SetModificationTime(screen.Info, now));
-                result.Append(ScreenOperations.SetFocusedSprite(screen, items2.First()));
-                result.Append(ScreenOperations.SelectNewSprites(screen, items2));
+                result.Append(ScreenOperations.SetFocusedSprite(screen, newSprites.First()));
+                result.Append(ScreenOperations.SelectNewSprites(screen, newSprites));
             }
 
             return result;

@@ -99,16 +99,16 @@ namespace PelneVan.Applications.Pxrite.Model
 			{
 				if (HasSelection)
 				{
-					var topLefts = size;
-					var bottomRights = Vector2I.Zero;
+					var topLeft = size;
+					var bottomRight = Vector2I.Zero;
 
 					foreach (var item in SelectionPoints)
 					{
-						topLefts = Vector2I.Min(topLefts, item);
-						bottomRights = Vector2I.Max(bottomRights, item + 1);
+						topLeft = Vector2I.Min(topLeft, item);
+						bottomRight = Vector2I.Max(bottomRight, item + 1);
 					}
 
-					return Rect2I.FromVertices(topLefts.X, topLefts.Y, bottomRights.X + 0, bottomRights.Y + 0);
+					return Rect2I.FromVertices(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y);
 				}
 				else
 				{
@@ -159,8 +159,8 @@ namespace PelneVan.Applications.Pxrite.Model
 		/// <returns></returns>
 		public bool Contains(Vector2I point)
 		{
-			int dummy;
-			return Bitmap.GetPixelIndex(size, point, out dummy) ? pixels[dummy] : false;
+			int index;
+			return Bitmap.GetPixelIndex(size, point, out index) ? pixels[index] : false;
 		}
 
 		/// <summary>

@@ -16,8 +16,8 @@ namespace PelneVan.Applications.Pxrite.Model
         /// <summary>
         /// スクリーンのフォーカスされているスプライトを、新しい値に変更する操作を返します。
         /// </summary>
-        /// <params name="screen">動作の対象として使用する <see cref="Screen"/>。</params>
-        /// <params name="newValue">新しい値。</params>
+        /// <param name="screen">動作の対象として使用する <see cref="Screen"/>。</param>
+        /// <param name="newValue">新しい値。</param>
         /// <returns>操作。変更が生じない場合は null。</returns>
         public static UndoableOperation SetFocusedSprite(Screen screen, Sprite newValue)
         {
@@ -52,8 +52,8 @@ namespace PelneVan.Applications.Pxrite.Model
         /// <summary>
         /// スクリーンの選択されているスプライトを、新しい値に変更する操作を返します。
         /// </summary>
-        /// <params name="screen">動作の対象として使用する <see cref="Screen"/>。</params>
-        /// <params name="newValue">新しい値。</params>
+        /// <param name="screen">動作の対象として使用する <see cref="Screen"/>。</param>
+        /// <param name="newValue">新しい値。</param>
         /// <returns>操作。変更が生じない場合は null。</returns>
         public static UndoableOperation SetSelectedSprites(Screen screen, Sprite[] newValue)
         {
@@ -67,8 +67,8 @@ namespace PelneVan.Applications.Pxrite.Model
             Action<IEnumerable<Sprite>> update = list =>
             {
                 screen.SelectedSprites.Clear();
-                foreach (var i in list)
-                    screen.SelectedSprites.Add(i);
+                foreach (var sprite in list)
+                    screen.SelectedSprites.Add(sprite);
             };
 
             return new UndoableOperation
@@ -81,7 +81,7 @@ namespace PelneVan.Applications.Pxrite.Model
         /// <summary>
         /// スプライトをレイヤの上下に移動する操作を返します。
         /// </summary>
-        /// <params name="screen">動作の対象として使用する <see cref="Screen"/>。</params>
+        /// <param name="screen">動作の対象として使用する <see cref="Screen"/>。</param>
         /// <returns>操作。変更が生じない場合は null。</returns>
         public static UndoableOperation MoveZOrder(Screen screen, IEnumerable<Sprite> sprites, int delta, DateTime now)
         {
@@ -101,7 +101,7 @@ namespace PelneVan.Applications.Pxrite.Model
             var minIndex = indices[list.First()];
             var maxIndex = indices[list.Last()];
 
-            var o1 = new MacroOperation { Time = now };
+            var macro = new MacroOperation { Time = now };
 
             Func<Sprite, Sprite, bool> isIntersects = (x, y) =>
             {
@@ -138,21 +138,21 @@ namespace PelneVan.Applications.Pxrite.Model
             }
 
             var newIndex = delta < 0 ? minIndex : maxIndex;
-            var o2 = ProjectOperations.MoveItems(screen.Sprites, list, newIndex);
+            var moveOperation = ProjectOperations.MoveItems(screen.Sprites, list, newIndex);
 
-            if (o2 == null)
+            if (moveOperation == null)
                 return null;
 
-            o1.Append(o2);
-            o1.Append(MetadataOperations.SetModificationTime(screen.Info, now));
+            macro.Append(moveOperation);
+            macro.Append(MetadataOperations.SetModificationTime(screen.Info, now));
 
-            return o1;
+            return macro;
         }
 
         /// <summary>
         /// スプライトの <see cref="Sprite.Image"/> を結合する操作を返します。
         /// </summary>
-        /// <params name="sprites">結合するスプライト（複数可）。それらの Z 軸の順序で結合されます。</params>
+        /// <param name="sprites">結合するスプライト（複数可）。それらの Z 軸の順序で結合されます。</param>
         /// <returns>操作。変更が生じない場合は null。</returns>
         public static UndoableOperation CombineImages(
             Project project,
@@ -197,15 +197,15 @@ namespace PelneVan.Applications.Pxrite.Model
                 return null;
             }
 
-            var o1 = new MacroOperation { Time = now };
+            var macro = new MacroOperation { Time = now };
 
             // 必要であればパレットを結合する。
 
-            UndoableOperation o2 = null;
+            UndoableOperation paletteOperation = null;
 
             try
             {
-                o2 = CombinePalettes(project, targetPalette, sourceSprites, now);
+                paletteOperation = CombinePalettes(project, targetPalette, sourceSprites, now);
             }
             catch (InvalidOperationException)
             {
@@ -213,7 +213,7 @@ namespace PelneVan.Applications.Pxrite.Model
                 return null;
             }
 
-            o1.Append(o2);
+            macro.Append(paletteOperation);
 
             // ターゲット画像を結合した結果のサイズに変更してスプライトを描画する。
 
@@ -221,7 +221,7 @@ namespace PelneVan.Applications.Pxrite.Model
                 var oldBitmap = targetImage.Bitmap.Copy(new Rect2I(targetImage.Size));
                 var oldRegion = targetImage.Region;
 
-                o1.Append(new UndoableOperation
+                macro.Append(new UndoableOperation
                 {
                     ExecuteMethod = () =>
                     {
@@ -235,10 +235,10 @@ namespace PelneVan.Applications.Pxrite.Model
                     },
                 });
 
-                o1.Append(Resize(targetImage, targetPalette.BackgroundColorIndex, combinedBounds.Size));
-                o1.Append(Draw(targetImage, targetPalette, combinedBounds.Location, targetSprite.Location, oldBitmap, sourceSprites));
+                macro.Append(Resize(targetImage, targetPalette.BackgroundColorIndex, combinedBounds.Size));
+                macro.Append(Draw(targetImage, targetPalette, combinedBounds.Location, targetSprite.Location, oldBitmap, sourceSprites));
 
-                o1.Append(MetadataOperations.SetModificationTime(targetImage.Info, now));
+                macro.Append(MetadataOperations.SetModificationTime(targetImage.Info, now));
             }
 
             // プロジェクトを更新する。
@@ -247,22 +247,22 @@ namespace PelneVan.Applications.Pxrite.Model
 
             {
                 var removingImages = sourceSprites.Select(x => x.Image).Distinct();
-                o1.Append(RemoveSprites(project.Screens, removingImages, now));
-                o1.Append(RemoveImages(project, removingImages));
-                o1.Append(RemoveUnusedPalettes(project, targetPalette, sourceSprites));
-                o1.Append(SetFocusedSprite(screen, targetSprite));
-                o1.Append(ProjectOperations.ClearList(screen.SelectedSprites));
-                o1.Append(MoveSprites(project, targetSprite.Image, combinedBounds.Location - targetSprite.Location, now));
+                macro.Append(RemoveSprites(project.Screens, removingImages, now));
+                macro.Append(RemoveImages(project, removingImages));
+                macro.Append(RemoveUnusedPalettes(project, targetPalette, sourceSprites));
+                macro.Append(SetFocusedSprite(screen, targetSprite));
+                macro.Append(ProjectOperations.ClearList(screen.SelectedSprites));
+                macro.Append(MoveSprites(project, targetSprite.Image, combinedBounds.Location - targetSprite.Location, now));
 
-                return o1;
+                return macro;
             }
         }
 
         /// <summary>
         /// Image を反転する操作を返します。
         /// </summary>
-        /// <params name="sprites">反転する Sprite。</params>
-        /// <params name="mode">反転する方法。</params>
+        /// <param name="sprites">反転する Sprite。</param>
+        /// <param name="mode">反転する方法。</param>
         /// <returns>操作。変更が生じない場合は null。</returns>
         public static UndoableOperation FlipImages(
             Screen screen,
@@ -281,21 +281,21 @@ namespace PelneVan.Applications.Pxrite.Model
             if (list.Length == 0)
                 return null;
 
-            var o1 = new MacroOperation { Time = now };
+            var macro = new MacroOperation { Time = now };
 
             foreach (var image in list.Select(x => x.Image).Distinct())
             {
-                o1.Append(ImageOperations.Flip(image, mode, now));
+                macro.Append(ImageOperations.Flip(image, mode, now));
             }
 
-            return o1;
+            return macro;
         }
 
         /// <summary>
         /// Image を回転する操作を返します。
         /// </summary>
-        /// <params name="sprites">回転する Sprite。</params>
-        /// <params name="mode">回転する方法。</params>
+        /// <param name="sprites">回転する Sprite。</param>
+        /// <param name="mode">回転する方法。</param>
         /// <returns>操作。変更が生じない場合は null。</returns>
         public static UndoableOperation RotateImages(
             Project project,
@@ -319,33 +319,33 @@ namespace PelneVan.Applications.Pxrite.Model
 
             // 回転先に元の位置が重なるように Sprite の位置を補正。
 
-            var counter = mode == ImageRotateMode.Counterclockwise;
-            var pi2 = Math.PI / 2.0;
-            var angle = counter ? pi2 : -pi2;
+            var counterclockwise = mode == ImageRotateMode.Counterclockwise;
+            var halfPi = Math.PI / 2.0;
+            var angle = counterclockwise ? halfPi : -halfPi;
 
-            var o1 = new MacroOperation { Time = now };
+            var macro = new MacroOperation { Time = now };
 
             foreach (var image in list.Select(x => x.Image).Distinct())
             {
-                o1.Append(ImageOperations.Rotate(image, mode, now));
+                macro.Append(ImageOperations.Rotate(image, mode, now));
 
                 var size = image.Size;
                 var delta = Rotate(size / 2, angle);
 
                 // 画面座標は左上を原点としていますが、回転座標系は左下を原点として考えないと回転しないので Y 軸の符号を反転しています。
 
-                if (counter)
+                if (counterclockwise)
                     delta.Y -= size.X;
                 else
                     delta.X -= size.Y;
 
-                o1.Append(MoveSprites(project, image, delta, now));
+                macro.Append(MoveSprites(project, image, delta, now));
             }
 
-            return o1;
+            return macro;
         }
 
-        private static Vector2I Rotate(Vector2I p, double d)
+        private static Vector2I Rotate(Vector2I p, double angle)
         {
             var x = 0;
             var y = 0;
@@ -353,8 +353,8 @@ namespace PelneVan.Applications.Pxrite.Model
             x -= p.X;
             y -= p.Y;
 
-            var x2 =  (int)Math.Round(x * Math.Cos(d) - -y * Math.Sin(d));
-            var y2 = -(int)Math.Round(x * Math.Sin(d) + -y * Math.Cos(d));
+            var x2 =  (int)Math.Round(x * Math.Cos(angle) - -y * Math.Sin(angle));
+            var y2 = -(int)Math.Round(x * Math.Sin(angle) + -y * Math.Cos(angle));
 
             x2 += p.X;
             y2 += p.Y;
@@ -417,7 +417,7 @@ namespace PelneVan.Applications.Pxrite.Model
 
             // 複製するスプライトが 0 個でもターゲットの状態は変更するためマクロは生成する。
 
-            var o1 = new MacroOperation();
+            var macro = new MacroOperation();
 
             // ひとつひとつの結合元パレット単位で操作し、
             // ひとつパレットの処理が完了するごとにターゲットパレットの状態を更新。
@@ -481,7 +481,7 @@ namespace PelneVan.Applications.Pxrite.Model
                     for (var i = 0; i < newPixels.Length; i++)
                         newPixels[i] = sourceIndexMap[oldPixels[i]];
 
-                    o1.Append(new UndoableOperation
+                    macro.Append(new UndoableOperation
                     {
                         ExecuteMethod = () => bitmap.Fill(newPixels),
                         UndoMethod = () => bitmap.Fill(oldPixels),
@@ -491,15 +491,15 @@ namespace PelneVan.Applications.Pxrite.Model
 
             // 結合が済んだターゲットパレットの置きかえ操作。
 
-            o1.Append(new UndoableOperation
+            macro.Append(new UndoableOperation
             {
                 ExecuteMethod = () => targetPalette.Fill(targetNewColors),
                 UndoMethod = () => targetPalette.Fill(targetOldColors),
             });
 
-            o1.Append(MetadataOperations.SetModificationTime(targetPalette.Info, now));
+            macro.Append(MetadataOperations.SetModificationTime(targetPalette.Info, now));
 
-            return o1;
+            return macro;
         }
 
         private static UndoableOperation Resize(Image image, byte backgroundColorIndex, Vector2I newSize)
@@ -531,8 +531,8 @@ namespace PelneVan.Applications.Pxrite.Model
                     {
                         targetImage.Bitmap.Paste(targetBitmapLocation - location, targetBitmap, new Rect2I(targetBitmap.Size));
 
-                        foreach (var i in list)
-                            targetImage.Bitmap.Paste(i.Location - location, i.Image.Bitmap, new Rect2I(i.Size), targetPalette.BackgroundColorIndex);
+                        foreach (var sprite in list)
+                            targetImage.Bitmap.Paste(sprite.Location - location, sprite.Image.Bitmap, new Rect2I(sprite.Size), targetPalette.BackgroundColorIndex);
                     }
                     finally
                     {
@@ -603,9 +603,7 @@ namespace PelneVan.Applications.Pxrite.Model
 
                 // 削除されるスプライトを集めて削除オペレーションを作る。
 
-                var sprites = screen.Sprites;
-
-                foreach (var sprite in sprites
+                foreach (var sprite in screen.Sprites
                     .Where(x => imageSet.Contains(x.Image))
                     .ToArray())
                 {
@@ -638,8 +636,7 @@ namespace PelneVan.Applications.Pxrite.Model
 
             foreach (var screen in project.Screens)
             {
-                var sprites = screen.Sprites;
-                var spriteArray = sprites.Where(x => targetSet.Contains(x)).ToArray();
+                var spriteArray = screen.Sprites.Where(x => targetSet.Contains(x)).ToArray();
                 var operation = ScreenObjectOperations.MoveLocation(spriteArray, delta);
 
                 if (operation != null)

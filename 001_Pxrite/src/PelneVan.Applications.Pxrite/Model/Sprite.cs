@@ -15,7 +15,7 @@ namespace PelneVan.Applications.Pxrite.Model
 
 		private Vector2I location;
 		private ColorPalette palette;
-		private bool translateBackground;
+		private bool transparentBackground;
 
 		#endregion
 		#region Constructors
@@ -82,10 +82,10 @@ namespace PelneVan.Applications.Pxrite.Model
 		/// Gets or sets a value which indicates if the first color of the palette is considered transparent.
 		/// </summary>
 		public bool TransparentBackground {
-			get { return translateBackground; }
+			get { return transparentBackground; }
 			set {
-				if (value != translateBackground) {
-					translateBackground = value;
+				if (value != transparentBackground) {
+					transparentBackground = value;
 					TransparentBackgroundChanged.Notify(this, NotifyArgs.Empty);
 				}
 			}
@@ -104,7 +104,7 @@ namespace PelneVan.Applications.Pxrite.Model
 			return new Sprite(Image) {
 				location = location,
 				palette = palette,
-				translateBackground = translateBackground,
+				transparentBackground = transparentBackground,
 			};
 		}
 		/// <summary>

@@ -209,25 +209,25 @@ namespace PelneVan.Applications.Pxrite.Model
 		/// <c>true</c> if any texture was purged; otherwise, <c>false</c>.
 		/// </returns>
 		public bool PurgeUnusedTextures() {
-			DateTime currentT = DateTime.Now;
-			if (currentT - lastPurgeTime <= TextureLifeDuration) {
+			DateTime currentTime = DateTime.Now;
+			if (currentTime - lastPurgeTime <= TextureLifeDuration) {
 				return false;
 			}
 			bool modified = false;
 			LinkedListNode<Entry> node = entryList.Last;
 			while (node != null) {
-				var tmp = node.Previous;
-				if (currentT - node.Value.Timestamp > TextureLifeDuration) {
+				var previous = node.Previous;
+				if (currentTime - node.Value.Timestamp > TextureLifeDuration) {
 					ReleaseEntry(node.Value);
 					entryList.Remove(node);
 					modified = true;
 				}
-				node = tmp;
+				node = previous;
 			}
 			if (modified) {
 				cacheUpdated.Notify(this, NotifyArgs.Empty);
 			}
-			lastPurgeTime = currentT;
+			lastPurgeTime = currentTime;
 			return modified;
 		}
 

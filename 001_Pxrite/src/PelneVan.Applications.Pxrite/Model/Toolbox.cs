@@ -196,13 +196,13 @@ namespace PelneVan.Applications.Pxrite.Model
                         throw new ArgumentNullException("value");
                     }
 
-                    int visibleIndex=this.Toolset.Tools.IndexOf(value);
-                    if (visibleIndex<0)
+                    int toolIndex=this.Toolset.Tools.IndexOf(value);
+                    if (toolIndex<0)
                     {
                         throw new ArgumentException("Cannot set a unknown tool.", "value");
                     }
 
-                    this.SelectedToolIndex=visibleIndex;
+                    this.SelectedToolIndex=toolIndex;
                 }
             }
         }
@@ -937,15 +937,15 @@ namespace PelneVan.Applications.Pxrite.Model
             }
 
             Vector2I relative=this.cursorPosition-sprite.Location;
-            Int32 value=sprite.Image.Bitmap.GetPixel(relative);
-            if (value>=0)
+            Int32 pixel=sprite.Image.Bitmap.GetPixel(relative);
+            if (pixel>=0)
             {
                 { // color
-                    this.Color=sourcePalette.GetColor((Byte)value);
+                    this.Color=sourcePalette.GetColor((Byte)pixel);
                 }
 
                 { // index
-                    this.ColorIndex=(Byte)value;
+                    this.ColorIndex=(Byte)pixel;
                 }
             }
         }

@@ -26,16 +26,14 @@ namespace PelneVan.Applications.Pxrite.Model
             { // tools.
                 this.tools=new List<Tool>();
 
-                Tool tool;
-
-                tools.Add(tool=this.SpritePicker=new SpritePickerTool(toolbox));
-                tools.Add(tool=this.Pencil=new PencilTool(toolbox));
-                tools.Add(tool=this.Line=new LineTool(toolbox));
-                tools.Add(tool=this.Rectangle=new RectangleTool(toolbox));
-                tools.Add(tool=this.Fill=new FillTool(toolbox));
-                tools.Add(tool=this.RegionRectangle=new RegionRectangleTool(toolbox));
-                tools.Add(tool=this.RegionFill=new RegionFillTool(toolbox));
-                tools.Add(tool=this.PixelMove=new PixelMoveTool(toolbox));
+                tools.Add(this.SpritePicker=new SpritePickerTool(toolbox));
+                tools.Add(this.Pencil=new PencilTool(toolbox));
+                tools.Add(this.Line=new LineTool(toolbox));
+                tools.Add(this.Rectangle=new RectangleTool(toolbox));
+                tools.Add(this.Fill=new FillTool(toolbox));
+                tools.Add(this.RegionRectangle=new RegionRectangleTool(toolbox));
+                tools.Add(this.RegionFill=new RegionFillTool(toolbox));
+                tools.Add(this.PixelMove=new PixelMoveTool(toolbox));
 
                 this.Tools=new ReadOnlyCollection<Tool>(tools);
             }

@@ -71,9 +71,9 @@ namespace PelneVan.Applications.Pxrite.Model {
                 Indent = true,
                 IndentChars = "\t",
             };
-            using (XmlWriter writer2 = XmlWriter.Create(writer, settings)) {
+            using (XmlWriter xmlWriter = XmlWriter.Create(writer, settings)) {
                 var document = new XDocument(node);
-                document.WriteTo(writer2);
+                document.WriteTo(xmlWriter);
             }
         }
 
@@ -309,7 +309,7 @@ namespace PelneVan.Applications.Pxrite.Model {
 
             // Read animation clips
             foreach (var clip in from x in element.Elements("clip")
-                                 select new Func<XElement, Screen, AnimationClip>(ReadClip)(x, result) into x
+                                 select ReadClip(x, result) into x
                                  where x != null select x) {
                 result.Clips.Add(clip);
             }
@@ -359,7 +359,7 @@ namespace PelneVan.Applications.Pxrite.Model {
 
             // Read frames
             foreach (var frame in from x in element.Elements("frame")
-                                  select new Func<XElement, AnimationClip, AnimationClipFrame>(ReadClipFrame)(x, clip) into x
+                                  select ReadClipFrame(x, clip) into x
                                   where x != null select x) {
                 clip.Frames.Add(frame);
             }
@@ -429,8 +429,7 @@ namespace PelneVan.Applications.Pxrite.Model {
                 bool isCompressed = string.Equals(encoding, "base64-deflate", StringComparison.OrdinalIgnoreCase);
 
                 // Decode the data
-                var data = DecodeBytes((string)element, length, isCompressed);
-                return data;
+                return DecodeBytes((string)element, length, isCompressed);
             }
 
             public static Guid? ReadRefId(XElement element) {
@@ -461,8 +460,8 @@ namespace PelneVan.Applications.Pxrite.Model {
                         ds.Write(value, 0, value.Length);
                         ds.Close();
                         stream.Close();
-                        byte[] temp = stream.ToArray();
-                        byte[] actual = (temp.Length < value.Length) ? temp : value;
+                        byte[] compressed = stream.ToArray();
+                        byte[] actual = (compressed.Length < value.Length) ? compressed : value;
                         return new Tuple<byte[], string>(actual, Convert.ToBase64String(actual));
                     }
                 }
