@@ -18,9 +18,9 @@ namespace PelneVan.Applications.Pxrite.ViewModel {
 		public event PropertyChangedEventHandler PropertyChanged;
 
 		protected virtual void OnPropertyChanged(PropertyChangedEventArgs e) {
-			PropertyChangedEventHandler tu = this.PropertyChanged;
-			if (tu != null) {
-				tu(this, e);
+			PropertyChangedEventHandler handler = this.PropertyChanged;
+			if (handler != null) {
+				handler(this, e);
 			}
 		}
 	}
@@ -56,7 +56,7 @@ namespace PelneVan.Applications.Pxrite.ViewModel {
 
 			this.observer.Attach(this.source.Info.TitleChanged, (a, b) => {
 				this.OnPropertyChanged(new PropertyChangedEventArgs("Title"));
-				this.OnPropertyChanged(new PropertyChangedEventArgs("EdittableTitle"));
+				this.OnPropertyChanged(new PropertyChangedEventArgs("EditableTitle"));
 			});
 			this.observer.Attach(this.source.SizeChanged, (a, b) => {
 				this.OnPropertyChanged(new PropertyChangedEventArgs("Size"));
@@ -75,7 +75,7 @@ namespace PelneVan.Applications.Pxrite.ViewModel {
 			get { return UITextHelper.GetTitle(this.source.Info.Title); }
 		}
 
-		public string EdittableTitle {
+		public string EditableTitle {
 			get { return this.source.Info.Title; }
 			set {
 				Func<UndoableOperation> action = () => MetadataOperations.SetTitle(this.source.Info, value, DateTime.Now);
@@ -158,7 +158,7 @@ namespace PelneVan.Applications.Pxrite.ViewModel {
 		public int? SelectedFrameDuration {
 			get {
 				if (this.selectedFrame == null) {
-					return (int?)null;
+					return null;
 				}
 				return this.selectedFrame.Duration;
 			}

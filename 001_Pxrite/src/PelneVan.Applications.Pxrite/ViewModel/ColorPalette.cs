@@ -42,10 +42,10 @@ namespace PelneVan.Applications.Pxrite.ViewModel
                 {
                     if (Workspace.Instance.CurrentProject != null)
                     {
-                        var tmp = Workspace.Instance.CurrentProject.Images.Where(item => item.Palette == this.source).ToArray();
-                        if (tmp.Length == 1)
+                        var images = Workspace.Instance.CurrentProject.Images.Where(item => item.Palette == this.source).ToArray();
+                        if (images.Length == 1)
                         {
-                            return UITextHelper.GetTitle(tmp[0].Info.Title);
+                            return UITextHelper.GetTitle(images[0].Info.Title);
                         }
                     }
                 }

@@ -71,9 +71,9 @@ namespace PelneVan.Applications.Pxrite.ViewModel
       get { return this.zoom; }
       set
       {
-        var x = MathHelper.Clamp(value, 1, 8);
-        if (x == this.zoom) return;
-        this.zoom = x;
+        var newValue = MathHelper.Clamp(value, 1, 8);
+        if (newValue == this.zoom) return;
+        this.zoom = newValue;
         OnPropertyChanged(new PropertyChangedEventArgs("Zoom"));
         OnPropertyChanged(new PropertyChangedEventArgs("ZoomText"));
         OnZoomChanged(EventArgs.Empty);

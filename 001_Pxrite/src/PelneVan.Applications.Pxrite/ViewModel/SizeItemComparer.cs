@@ -38,8 +38,7 @@ namespace PelneVan.Applications.Pxrite.ViewModel
     {
       if (obj == null)
         return 0;
-      var a = obj.Value;
-      return (int)a.Width ^ (int)obj.Value.Height;
+      return (int)obj.Value.Width ^ (int)obj.Value.Height;
     }
     #endregion
  

@@ -60,12 +60,12 @@ namespace PelneVan.Applications.Pxrite.ViewModel
         var count = PageCount;
         if (count <= 0)
           return;
-        var x = MathHelper.Clamp(value, 0, count - 1);
-        if (x == this.pageIndex)
+        var index = MathHelper.Clamp(value, 0, count - 1);
+        if (index == this.pageIndex)
           return;
         if (this.uiLock.IsUp)
           return;
-        this.pageIndex = x;
+        this.pageIndex = index;
         OnPropertyChanged(new PropertyChangedEventArgs("PageIndex"));
         this.vms.Clear();
         UpdateItems();
