@@ -294,7 +294,7 @@ namespace PelneVan.Applications.Pxrite
             var colors = source.CopyColors().Select(item => item.ToWpfColor()).ToArray();
             if (transparentBackground)
             {
-                colors[source.BackgroundColorIndex].A = (byte)0;
+                colors[source.BackgroundColorIndex].A = 0;
             }
             return new BitmapPalette(colors);
         }
@@ -526,7 +526,7 @@ namespace PelneVan.Applications.Pxrite
                     byte b = pixels[offset];
                     byte g = pixels[offset + 1];
                     byte r = pixels[offset + 2];
-                    colors[x + y * w] = Rgba32Color.MakeRgba(r, g, b, (byte)255);
+                    colors[x + y * w] = Rgba32Color.MakeRgba(r, g, b, byte.MaxValue);
                 }
             }
             return colors;

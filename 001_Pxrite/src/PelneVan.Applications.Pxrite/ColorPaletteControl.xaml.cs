@@ -94,13 +94,13 @@ namespace PelneVan.Applications.Pxrite
             }
 
             var rect = sender as Rectangle;
-            var cel = rect.DataContext as ColorTableCell;
+            var cell = rect.DataContext as ColorTableCell;
 
             if (e.ChangedButton == MouseButton.Left)
             {
                 // 左クリックで色を選択
-                Workspace.Instance.Toolbox.Color = cel.Color.ToRgba32();
-                Workspace.Instance.Toolbox.ColorIndex = cel.Index;
+                Workspace.Instance.Toolbox.Color = cell.Color.ToRgba32();
+                Workspace.Instance.Toolbox.ColorIndex = cell.Index;
             }
             if (e.ChangedButton == MouseButton.Right)
             {
@@ -109,7 +109,7 @@ namespace PelneVan.Applications.Pxrite
                     UITexts.SetBackgroundColor,
                     ColorPaletteOperations.SetBackgroundColorIndex(
                         Workspace.Instance.CurrentProject.FocusedPalette,
-                        cel.Index,
+                        cell.Index,
                         DateTime.Now));
             }
         }

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.ComponentModel;
@@ -17,7 +16,7 @@ using Path = System.IO.Path;
 
 namespace PelneVan.Applications.Pxrite
 {
-	public partial class ColorPicker : UserControl, INotifyPropertyChanged, IComponentConnector
+	public partial class ColorPicker : UserControl, INotifyPropertyChanged
 	{
 		public static readonly DependencyProperty ColorProperty = DependencyProperty.Register("Color", typeof(Color), typeof(ColorPicker), new UIPropertyMetadata(Colors.Black, ColorPicker.OnColorChanged));
 
@@ -183,8 +182,8 @@ namespace PelneVan.Applications.Pxrite
 		{
 			get
 			{
-				byte num = RgbaHelper.Grayscale(this.Color.R, this.Color.G, this.Color.B);
-				if (num <= 127)
+				byte gray = RgbaHelper.Grayscale(this.Color.R, this.Color.G, this.Color.B);
+				if (gray <= 127)
 				{
 					return Colors.White;
 				}
@@ -196,7 +195,7 @@ namespace PelneVan.Applications.Pxrite
 		{
 			get
 			{
-				return (int)Math.Round((double)this.Color.R / 255.0 * 159.0);
+				return (int)Math.Round(this.Color.R / 255.0 * 159.0);
 			}
 		}
 
@@ -204,7 +203,7 @@ namespace PelneVan.Applications.Pxrite
 		{
 			get
 			{
-				return (int)Math.Round((double)this.Color.G / 255.0 * 159.0);
+				return (int)Math.Round(this.Color.G / 255.0 * 159.0);
 			}
 		}
 
@@ -212,7 +211,7 @@ namespace PelneVan.Applications.Pxrite
 		{
 			get
 			{
-				return (int)Math.Round((double)this.Color.B / 255.0 * 159.0);
+				return (int)Math.Round(this.Color.B / 255.0 * 159.0);
 			}
 		}
 
@@ -220,7 +219,7 @@ namespace PelneVan.Applications.Pxrite
 		{
 			get
 			{
-				return (int)Math.Round((double)(this.Hsb.Saturation * 159f));
+				return (int)Math.Round(this.Hsb.Saturation * 159f);
 			}
 		}
 
@@ -228,7 +227,7 @@ namespace PelneVan.Applications.Pxrite
 		{
 			get
 			{
-				return (int)Math.Round((double)(this.Hsb.Brightness * 159f));
+				return (int)Math.Round(this.Hsb.Brightness * 159f);
 			}
 		}
 
@@ -236,7 +235,7 @@ namespace PelneVan.Applications.Pxrite
 		{
 			get
 			{
-				return Serializer.Encode((int)this.Color.R);
+				return Serializer.Encode(this.Color.R);
 			}
 		}
 
@@ -244,7 +243,7 @@ namespace PelneVan.Applications.Pxrite
 		{
 			get
 			{
-				return Serializer.Encode((int)this.Color.G);
+				return Serializer.Encode(this.Color.G);
 			}
 		}
 
@@ -252,7 +251,7 @@ namespace PelneVan.Applications.Pxrite
 		{
 			get
 			{
-				return Serializer.Encode((int)this.Color.B);
+				return Serializer.Encode(this.Color.B);
 			}
 		}
 
@@ -260,7 +259,7 @@ namespace PelneVan.Applications.Pxrite
 		{
 			get
 			{
-				return Serializer.Encode((int)Math.Round((double)(this.Hsb.Saturation * 100f)));
+				return Serializer.Encode((int)Math.Round(this.Hsb.Saturation * 100f));
 			}
 		}
 
@@ -268,7 +267,7 @@ namespace PelneVan.Applications.Pxrite
 		{
 			get
 			{
-				return Serializer.Encode((int)Math.Round((double)(this.Hsb.Brightness * 100f)));
+				return Serializer.Encode((int)Math.Round(this.Hsb.Brightness * 100f));
 			}
 		}
 
@@ -374,9 +373,9 @@ namespace PelneVan.Applications.Pxrite
 				{
 					lastColor = this.Color;
 					Point position = e.GetPosition(target);
-					double num = position.X / target.ActualWidth;
-					this.SetRgb(index, (byte)MathHelper.Clamp(num * 255.0, 0.0, 255.0));
-					this.SetHsb(index, (float)num);
+					double ratio = position.X / target.ActualWidth;
+					this.SetRgb(index, (byte)MathHelper.Clamp(ratio * 255.0, 0.0, 255.0));
+					this.SetHsb(index, (float)ratio);
 					captured = true;
 					target.CaptureMouse();
 				}
@@ -386,9 +385,9 @@ namespace PelneVan.Applications.Pxrite
 				if (captured)
 				{
 					Point position = e.GetPosition(target);
-					double num = position.X / target.ActualWidth;
-					this.SetRgb(index, (byte)MathHelper.Clamp(num * 255.0, 0.0, 255.0));
-					this.SetHsb(index, (float)num);
+					double ratio = position.X / target.ActualWidth;
+					this.SetRgb(index, (byte)MathHelper.Clamp(ratio * 255.0, 0.0, 255.0));
+					this.SetHsb(index, (float)ratio);
 				}
 			};
 			target.MouseUp += delegate(object sender, MouseButtonEventArgs e)
@@ -396,13 +395,13 @@ namespace PelneVan.Applications.Pxrite
 				if (captured)
 				{
 					Point position = e.GetPosition(target);
-					double num = position.X / target.ActualWidth;
+					double ratio = position.X / target.ActualWidth;
 					switch (e.ChangedButton)
 					{
 					case MouseButton.Left:
 					{
-						this.SetRgb(index, (byte)MathHelper.Clamp(num * 255.0, 0.0, 255.0));
-						this.SetHsb(index, (float)num);
+						this.SetRgb(index, (byte)MathHelper.Clamp(ratio * 255.0, 0.0, 255.0));
+						this.SetHsb(index, (float)ratio);
 						ViewModel.ColorPicker colorPicker = this.DataContext as ViewModel.ColorPicker;
 						if (colorPicker != null)
 						{
@@ -423,16 +422,16 @@ namespace PelneVan.Applications.Pxrite
 				if (!captured)
 				{
 					lastColor = this.Color;
-					int num = e.Delta / 120;
-					byte b;
-					if (this.GetRgb(index, out b))
+					int delta = e.Delta / Mouse.MouseWheelDeltaForOneLine;
+					byte rgbValue;
+					if (this.GetRgb(index, out rgbValue))
 					{
-						this.SetRgb(index, (byte)MathHelper.Clamp((int)b + num, 0, 255));
+						this.SetRgb(index, (byte)MathHelper.Clamp(rgbValue + delta, 0, 255));
 					}
-					float num2;
-					if (this.GetHsb(index, out num2))
+					float hsbValue;
+					if (this.GetHsb(index, out hsbValue))
 					{
-						this.SetHsb(index, ((int)Math.Round((double)(num2 * 100f)) + num) / 100f);
+						this.SetHsb(index, ((int)Math.Round(hsbValue * 100f) + delta) / 100f);
 					}
 					ViewModel.ColorPicker colorPicker = this.DataContext as ViewModel.ColorPicker;
 					if (colorPicker != null)
@@ -454,7 +453,7 @@ namespace PelneVan.Applications.Pxrite
 
 		private void colorRectangle_MouseWheel(object sender, MouseWheelEventArgs e)
 		{
-			int delta = e.Delta / 120;
+			int delta = e.Delta / Mouse.MouseWheelDeltaForOneLine;
 			ViewModel.ColorPicker colorPicker = this.DataContext as ViewModel.ColorPicker;
 			if (colorPicker != null && colorPicker.IsPaletteEditMode)
 			{
@@ -484,12 +483,12 @@ namespace PelneVan.Applications.Pxrite
 			{
 				return;
 			}
-			Rgba32Color left = Rgba32Color.DecodeHexRgb(text);
-			if (left == Rgba32Colors.Transparent)
+			Rgba32Color color = Rgba32Color.DecodeHexRgb(text);
+			if (color == Rgba32Colors.Transparent)
 			{
 				return;
 			}
-			this.Color = left.ToWpfColor();
+			this.Color = color.ToWpfColor();
 		}
 	}
 }

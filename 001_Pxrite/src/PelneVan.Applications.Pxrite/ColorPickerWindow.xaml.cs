@@ -1,12 +1,11 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Markup;
 using PelneVan.Applications.Pxrite.ViewModel;
 
 namespace PelneVan.Applications.Pxrite
 {
-	public partial class ColorPickerWindow : Window, IComponentConnector
+	public partial class ColorPickerWindow : Window
 	{
 		public ColorPickerWindow(ViewModel.ColorPicker newVM, ViewModel.ColorPicker paletteVM)
 		{

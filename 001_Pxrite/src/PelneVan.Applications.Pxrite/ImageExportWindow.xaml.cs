@@ -53,7 +53,7 @@ namespace PelneVan.Applications.Pxrite
 
 			System.Windows.Media.PixelFormat format = BitmapHelper.Convert(props.PixelFormat);
 			if (source.Format != format) {
-				BitmapPalette palette = format == System.Windows.Media.PixelFormats.Indexed8 ? new BitmapPalette(source, 256) : null;
+				BitmapPalette palette = format == System.Windows.Media.PixelFormats.Indexed8 ? new BitmapPalette(source, ColorPalette.ColorCount) : null;
 				source = new FormatConvertedBitmap(source, format, palette, 0);
 			}
 

@@ -355,7 +355,7 @@ namespace PelneVan.Applications.Pxrite
                     return;
                 }
 
-                var nextZoomDiff = e.Delta / 120;
+                var nextZoomDiff = e.Delta / Mouse.MouseWheelDeltaForOneLine;
                 var nextZoomIndex = screen.GetNextZoomIndex(nextZoomDiff);
 
                 if (nextZoomIndex != screen.ZoomIndex)

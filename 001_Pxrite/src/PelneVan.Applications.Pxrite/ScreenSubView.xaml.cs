@@ -92,7 +92,7 @@ namespace PelneVan.Applications.Pxrite
 					return;
 				}
 
-				viewModel.Zoom += e.Delta / 120;
+				viewModel.Zoom += e.Delta / Mouse.MouseWheelDeltaForOneLine;
 			} finally {
 				e.Handled = true;
 			}

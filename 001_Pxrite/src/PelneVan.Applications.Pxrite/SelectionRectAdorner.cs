@@ -37,19 +37,19 @@ namespace PelneVan.Applications.Pxrite
 			}
 			Rect2I selectionRect = Workspace.Instance.Toolbox.SpritePicker.SelectionRect.Bounds;
 
-			Color color1 = Colors.Black;
-			Color color2 = Colors.White;
-			Color color3 = Colors.CornflowerBlue;
-			Pen pen1 = new Pen(new SolidColorBrush(Color.FromArgb(200, color1.R, color1.G, color1.B)), 1);
-			Pen pen2 = new Pen(new SolidColorBrush(Color.FromArgb(200, color2.R, color2.G, color2.B)), 1);
-			SolidColorBrush fillBrush = new SolidColorBrush(Color.FromArgb(127, color3.R, color3.G, color3.B));
+			Color outerColor = Colors.Black;
+			Color innerColor = Colors.White;
+			Color fillColor = Colors.CornflowerBlue;
+			Pen outerPen = new Pen(new SolidColorBrush(Color.FromArgb(200, outerColor.R, outerColor.G, outerColor.B)), 1);
+			Pen innerPen = new Pen(new SolidColorBrush(Color.FromArgb(200, innerColor.R, innerColor.G, innerColor.B)), 1);
+			SolidColorBrush fillBrush = new SolidColorBrush(Color.FromArgb(127, fillColor.R, fillColor.G, fillColor.B));
 
-			DrawingHelper.DrawRectangleWithGuideline(drawingContext, null, pen1, new Rect(selectionRect.X1, selectionRect.Y1, selectionRect.SizeX, selectionRect.SizeY));
+			DrawingHelper.DrawRectangleWithGuideline(drawingContext, null, outerPen, new Rect(selectionRect.X1, selectionRect.Y1, selectionRect.SizeX, selectionRect.SizeY));
 			if (selectionRect.SizeX <= 2 || selectionRect.SizeY <= 2) {
 				return;
 			}
 
-			DrawingHelper.DrawRectangleWithGuideline(drawingContext, null, pen2, new Rect(selectionRect.X1 + 1, selectionRect.Y1 + 1, selectionRect.SizeX - 2, selectionRect.SizeY - 2));
+			DrawingHelper.DrawRectangleWithGuideline(drawingContext, null, innerPen, new Rect(selectionRect.X1 + 1, selectionRect.Y1 + 1, selectionRect.SizeX - 2, selectionRect.SizeY - 2));
 			if (selectionRect.SizeX <= 3 || selectionRect.SizeY <= 3) {
 				return;
 			}

@@ -606,13 +606,13 @@ namespace PelneVan.Applications.Pxrite
                     var black = new SolidColorBrush(Colors.Black);
                     var white = new SolidColorBrush(Colors.White);
 
-                    var a1 = new Pen(black, zoom*0.2);
-                    var a2 = new Pen(white, zoom*0.1);
+                    var blackPen = new Pen(black, zoom*0.2);
+                    var whitePen = new Pen(white, zoom*0.1);
 
-                    dc.DrawLine(a1, new Point(0, 0), new Point(zoom, zoom));
-                    dc.DrawLine(a1, new Point(zoom, 0), new Point(0, zoom));
-                    dc.DrawLine(a2, new Point(0, 0), new Point(zoom, zoom));
-                    dc.DrawLine(a2, new Point(zoom, 0), new Point(0, zoom));
+                    dc.DrawLine(blackPen, new Point(0, 0), new Point(zoom, zoom));
+                    dc.DrawLine(blackPen, new Point(zoom, 0), new Point(0, zoom));
+                    dc.DrawLine(whitePen, new Point(0, 0), new Point(zoom, zoom));
+                    dc.DrawLine(whitePen, new Point(zoom, 0), new Point(0, zoom));
                 }
                 else
                 {
@@ -620,19 +620,19 @@ namespace PelneVan.Applications.Pxrite
                     var white = new SolidColorBrush(Colors.White);
 
                     var middle = zoom/2;
-                    var middleHeight = middle*0.7;
-                    var middleWidth = middle*0.5;
+                    var outerRadius = middle*0.7;
+                    var innerRadius = middle*0.5;
 
-                    dc.DrawEllipse(black, null, new Point(middle, middle), middleHeight, middleHeight);
-                    dc.DrawEllipse(white, null, new Point(middle, middle), middleWidth, middleWidth);
+                    dc.DrawEllipse(black, null, new Point(middle, middle), outerRadius, outerRadius);
+                    dc.DrawEllipse(white, null, new Point(middle, middle), innerRadius, innerRadius);
                 }
             }
 
-            var gridBitmap = new RenderTargetBitmap(zoom, zoom, 96, 96, System.Windows.Media.PixelFormats.Default);
-            gridBitmap.Render(visual);
-            gridBitmap.Freeze();
+            var patternBitmap = new RenderTargetBitmap(zoom, zoom, 96, 96, System.Windows.Media.PixelFormats.Default);
+            patternBitmap.Render(visual);
+            patternBitmap.Freeze();
 
-            this.regionGeometryBrush = new ImageBrush(gridBitmap)
+            this.regionGeometryBrush = new ImageBrush(patternBitmap)
                 {
                     Stretch = System.Windows.Media.Stretch.None,
                     TileMode = TileMode.Tile,
@@ -656,15 +656,15 @@ namespace PelneVan.Applications.Pxrite
 
                 var minimumX = p.X;
                 var minimumY = p.Y;
-                var drawedX = minimumX;
-                var drawedWidth = 0;
+                var drawnX = minimumX;
+                var drawnWidth = 0;
 
                 foreach (var q in slice.Concat(new[] { next }))
                 {
                     if (q.X != minimumX || q.Y != minimumY)
                     {
-                        var x1 = drawedX * zoom;
-                        var x2 = (drawedX + drawedWidth) * zoom;
+                        var x1 = drawnX * zoom;
+                        var x2 = (drawnX + drawnWidth) * zoom;
 
 
                         var y1 = minimumY * zoom;
@@ -688,8 +688,8 @@ namespace PelneVan.Applications.Pxrite
                         minimumX = q.X;
                         minimumY = q.Y;
 
-                        drawedX = q.X;
-                        drawedWidth = 1;
+                        drawnX = q.X;
+                        drawnWidth = 1;
                         
                         if (stopwatch.ElapsedMilliseconds >= 50)
                         {
@@ -700,7 +700,7 @@ namespace PelneVan.Applications.Pxrite
                         continue;
                     }
 
-                    ++drawedWidth;
+                    ++drawnWidth;
                     ++minimumX;
                 }
             }

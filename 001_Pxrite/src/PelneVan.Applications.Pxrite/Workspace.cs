@@ -186,9 +186,9 @@ namespace PelneVan.Applications.Pxrite {
 		public event EventHandler TimeChanged;
 
 		protected virtual void OnTimeChanged(EventArgs e) {
-			EventHandler tr = this.TimeChanged;
-			if (tr != null) {
-				tr(this, e);
+			EventHandler handler = this.TimeChanged;
+			if (handler != null) {
+				handler(this, e);
 			}
 		}
 
