@@ -90,7 +90,7 @@ namespace PelneVan.Applications.Pxrite
                 items.Add(new SizeItem(lastSize, "*"));
             }
             if (value != null) {
-                items.AddRange(value.Where((SizeItem item) => !(item == null)));
+                items.AddRange(value.Where(item => item != null));
             }
             uiLock.Up(
                 delegate() {
